@@ -1,0 +1,179 @@
+/*
+ * Handles the toolbar click that pulls data off the device and shows it on the map. It asks
+ * GPSControl how the device can be reached, then gathers a tracklog and waypoints either over the
+ * protocol or from files on the USB disk. The gathered data is written to a GPX file the user
+ * chooses. That saved file, not the in-memory data, is parsed again to build the map notes, which
+ * LoadWaypointsOntoMap files under a shared top-level folder.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using System.IO;
+using ESRI.ArcGISExplorer.Application;
+using ESRI.ArcGISExplorer.Application.Events;
+
+using Dorsara.Gps;
+using USBNames;
+using System.Windows.Forms;
+using ZennoMex;
+
+
+
+namespace ZennoMex
+{
+    /// <summary>
+    /// A button add-in that retrieves tracks and waypoints from a connected GPS device,
+    /// saves them as a GPX file and adds them to the map.
+    /// </summary>
+    public class RetrieveGPSData : ESRI.ArcGISExplorer.Application.Button
+    {
+
+       /// <summary>
+       /// When no device is found, it shows a message and returns before any file is written or the
+       /// map is touched.
+       /// </summary>
+       public override void OnClick()
+       {
+            DeviceBase gDevE;
+            string gfNameComplete="";
+            string[] ggpsAttributesArray={"","","",""};
+            string gpsData = "";
+            
+            WaypointCollection gpsWysPts = new WaypointCollection();
+            Tracklog gpsTrkLog = new Tracklog();
+            
+            List<ESRI.ArcGISExplorer.Mapping.MapItem> gpsWayPtsNotes = new List<ESRI.ArcGISExplorer.Mapping.MapItem>();
+            List<ESRI.ArcGISExplorer.Mapping.Note> gpsTrkPtsNotes = new List<ESRI.ArcGISExplorer.Mapping.Note>();
+
+            gDevE = new GarminDevice();
+
+            GPSControl gpsC = new GPSControl();
+
+            ggpsAttributesArray= gpsC.GetTypeofGPS(gDevE);
+            
+            if (ggpsAttributesArray[0] == "protocol")
+            {
+                gpsWysPts = gDevE.GetWaypoints();
+                TracklogCollection AllTracklogs = gDevE.GetTracklogs();
+                // Only the first tracklog the device returns is kept.
+                gpsTrkLog       = AllTracklogs[0];
+            }
+            else
+                if (ggpsAttributesArray[0] == "")
+                {
+                    MessageBox.Show("No compatible USB device found.", "ERROR");
+                    return;
+                }
+                else
+                {
+                    // In USB mode, slot 2 holds the device's output GPX file, which is the file
+                    // the track is read from.
+                    gpsData = ggpsAttributesArray[2];
+
+                    //Load in the tracks for the specified garmin device
+                    XDocument gpxTracks = new XDocument();
+                    gpxTracks = gpsC.GetGpxDoc(gpsData);
+                    // Download the tracks
+                    gpsTrkLog = gpsC.DownloadGPXTracks(gpxTracks);
+
+                    //Use the start and end dates of the downloaded track as the dates to search
+                    //the files on the garmin device.
+                    DateTime firstTrkDate = Convert.ToDateTime(gpsC.ConvertGarminTime(gpsTrkLog.Trackpoints[0].Time));
+                    // lastTrkDate ends as the last trackpoint, in order, whose day differs from
+                    // the first point's day; if all points share one day, it stays equal to
+                    // firstTrkDate. For points on days 1, 2, 3, 1 it is the day-3 point.
+                    DateTime lastTrkDate = firstTrkDate;
+                    foreach (Trackpoint gpsTrkPt in gpsTrkLog.Trackpoints)
+                    {
+                        DateTime checkDt= System.Convert.ToDateTime(gpsC.ConvertGarminTime(gpsTrkPt.Time));
+                        if (checkDt.Date != firstTrkDate.Date)
+                        {
+                            lastTrkDate = checkDt;
+                        }
+                    }
+                    // Use the last date and first date in the trackpoint collection to incrementally
+                    // process waypoint files
+                    var gpsfiles = from file in new DirectoryInfo(ggpsAttributesArray[3]).GetFiles()
+                                   where (file.LastWriteTime.Date >= firstTrkDate.Date &&
+                                   file.LastWriteTime.Date <= lastTrkDate.Date)
+                                   select file;
+
+                    // Each file in the input folder whose last-write day falls within the track's
+                    // day range is loaded as GPX, and its waypoints are appended; a file that is
+                    // not valid XML throws.
+                    XDocument gpxWayPoints = new XDocument();
+                    WaypointCollection tmpWpts = new WaypointCollection();               
+                    
+                    foreach (var gpsdownfile in gpsfiles)
+                    {
+                        gpxWayPoints = new XDocument();
+                        gpxWayPoints = gpsC.GetGpxDoc(gpsdownfile.FullName);
+                        tmpWpts = gpsC.DownloadGPXWaypoints(gpxWayPoints);
+                        foreach (Waypoint tWp in tmpWpts)
+                        {
+                            gpsWysPts.Add(tWp);
+                        }
+                    }
+                }
+           {
+               // Reached after either source branch has filled the tracklog and waypoint
+               // collections.
+               if (ggpsAttributesArray[0] != "")
+                    {
+                       //Put the information on a variable then into the gpx file
+                        gpsData = gpsC.BuildGPXFile(gpsTrkLog, gpsWysPts);
+
+                        gfNameComplete = gpsC.SaveGPXFile(gpsData,ggpsAttributesArray[0]);
+
+                        // An empty name means the user cancelled or nothing was written, so the
+                        // map is left unchanged.
+                        if (gfNameComplete != "")
+                        {
+                            //Standard way to extract waypoints
+                            XDocument gpxDoc = new XDocument();
+                            // The saved file is parsed back, so the map shows exactly what was
+                            // written, through the same parsing used for any GPX file.
+                            gpxDoc = gpsC.GetGpxDoc(gfNameComplete);
+                            gpsWysPts = gpsC.DownloadGPXWaypoints(gpxDoc);
+                            gpsWayPtsNotes = gpsC.GPXWaypointsToNotes(gpsWysPts); 
+                            //Standard way to extract trackpoints
+                            gpsTrkLog = gpsC.DownloadGPXTracks(gpxDoc);
+                            gpsTrkPtsNotes = gpsC.GPXTracksToLine(gpsTrkLog); 
+                            // The file name without its extension names the subfolder that holds
+                            // this download.
+                            string sFileName = Path.GetFileNameWithoutExtension(gfNameComplete);
+                            LoadWaypointsOntoMap(gpsWayPtsNotes, gpsTrkPtsNotes, sFileName);
+                        }
+                    }
+           }
+        }
+
+        /// <summary>
+        /// Reuses the map's top-level "GPS Logs" folder when it exists, otherwise creates it. A
+        /// subfolder named newfolder is built holding the waypoint notes, and the track notes are
+        /// moved into it. That subfolder then moves into the top-level folder, which is added to
+        /// the map's child items.
+        /// </summary>
+        private void LoadWaypointsOntoMap(List<ESRI.ArcGISExplorer.Mapping.MapItem> nts, List<ESRI.ArcGISExplorer.Mapping.Note> trks, string newfolder)
+        {
+                        ESRI.ArcGISExplorer.Mapping.Map currentmap = ESRI.ArcGISExplorer.Application.Application.ActiveMapDisplay.Map;
+
+                        ESRI.ArcGISExplorer.Mapping.Folder productFolder = new ESRI.ArcGISExplorer.Mapping.Folder();
+                        if (currentmap.Contains(currentmap.FindByName("GPS Logs")))
+                        {
+                            productFolder = currentmap.FindByName("GPS Logs") as ESRI.ArcGISExplorer.Mapping.Folder;
+                        }
+                        else
+                            productFolder = new ESRI.ArcGISExplorer.Mapping.Folder("GPS Logs");
+
+                        ESRI.ArcGISExplorer.Mapping.Folder ptsFolder = new ESRI.ArcGISExplorer.Mapping.Folder(newfolder, nts);
+                        foreach (ESRI.ArcGISExplorer.Mapping.Note trksnote in trks)
+                        {
+                            trksnote.MoveTo((ESRI.ArcGISExplorer.Mapping.IMapItemParent)ptsFolder);
+                        }
+                        ptsFolder.MoveTo((ESRI.ArcGISExplorer.Mapping.IMapItemParent)productFolder);
+                        currentmap.ChildItems.Add(productFolder);
+        }
+    }
+}
