@@ -1,4 +1,3 @@
-using Dorsara.Buffers;
 using Dorsara.Gps.Garmin.Usb;
 
 namespace Dorsara.Gps

@@ -55,7 +55,7 @@ namespace Dorsara.Gps
             }
             catch (Exception exErr)
             {
-                throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
             }
         }
 
@@ -73,7 +73,7 @@ namespace Dorsara.Gps
                 }
                 catch (Exception exErr)
                 {
-                    throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                    throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace Dorsara.Gps
                 }
                 catch (Exception exErr)
                 {
-                    throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                    throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace Dorsara.Gps
             }
             catch (Exception exErr)
             {
-                throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Dorsara.Gps
                 }
                 catch (Exception exErr)
                 {
-                    throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                    throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
                 }
             }
         }
@@ -93,7 +93,7 @@ namespace Dorsara.Gps
                 }
                 catch (Exception exErr)
                 {
-                    throw new Dorsara.InvalidDataException(exErr.Message, exErr);
+                    throw new Dorsara.Gps.InvalidDataException(exErr.Message, exErr);
                 }
             }
         }

@@ -578,7 +578,7 @@ namespace Dorsara.Gis.Shape
                 for (var intLoop = 0; intLoop <= ByteData.GetUpperBound(0); intLoop++)
                 {
                     if (ByteData[intLoop] >= 32 && ByteData[intLoop] <= 127)
-                        cChar = Convert.ToChar(ByteData[intLoop], CultureInfo.InvariantCulture);
+                        cChar = System.Convert.ToChar(ByteData[intLoop], CultureInfo.InvariantCulture);
                     else
                         cChar = cNullChar;
                     strAscStr += cChar.ToString(CultureInfo.InvariantCulture);

@@ -1,4 +1,5 @@
 using System;
+using Dorsara.Gps.Garmin.Usb;
 
 namespace Dorsara.Gps.Garmin
 {
