@@ -171,15 +171,15 @@ namespace Dorsara.Gps
 				doc.AppendChild(root);
 
 				// Numbers use the invariant culture so a decimal comma never appears and reading
-				// back does not depend on locale.
-				this.AddXMLNode(root, XML_LATITUDE, this.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-				this.AddXMLNode(root, XML_LONGITUDE, this.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+				// back does not depend on locale; "R" keeps every digit, so values read back equal.
+				this.AddXMLNode(root, XML_LATITUDE, this.Latitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+				this.AddXMLNode(root, XML_LONGITUDE, this.Longitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
 				this.AddXMLNode(root, XML_NEWTRACK, this.NewTrack.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
 
 				this.AddXMLNode(root, XML_TIME, this.Time.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-				this.AddXMLNode(root, XML_ALTITUDE, this.Altitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-				this.AddXMLNode(root, XML_DEPTH, this.Depth.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-				this.AddXMLNode(root, XML_TEMPERATURE, this.Temperature.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+				this.AddXMLNode(root, XML_ALTITUDE, this.Altitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+				this.AddXMLNode(root, XML_DEPTH, this.Depth.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+				this.AddXMLNode(root, XML_TEMPERATURE, this.Temperature.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
 				// "U" writes universal time using the current culture's pattern, so the text can
 				// only be read back reliably on a machine with the same culture.
 				this.AddXMLNode(root, XML_DATETIME_OF_FIX, this.FixDateTime.ToString("U"), false);

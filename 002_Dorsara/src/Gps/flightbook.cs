@@ -210,19 +210,19 @@ namespace Dorsara.Gps
         // finds entries by this element name.
         cRoot = cXML.CreateElement(XML_ROOT);
         cXML.AppendChild(cRoot);
-        // Invariant culture keeps the decimal point as "." whatever the machine's locale is, so
-        // XmlLoad can read back what was written.
+        // Invariant culture keeps the decimal point as "." whatever the machine's locale is, and
+        // "R" keeps every digit of the doubles and floats, so XmlLoad reads back what was written.
         AddXMLNode(cRoot, XML_TAKEOFF_TIME, this.TakeoffTime.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
         AddXMLNode(cRoot, XML_LANDING_TIME, this.LandingTime.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_TAKEOFF_LATITUDE, this.TakeoffLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_TAKEOFF_LONGITUDE, this.TakeoffLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_LANDING_LATITUDE, this.LandingLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_LANDING_LONGITUDE, this.LandingLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_TAKEOFF_LATITUDE, this.TakeoffLatitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_TAKEOFF_LONGITUDE, this.TakeoffLongitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_LANDING_LATITUDE, this.LandingLatitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_LANDING_LONGITUDE, this.LandingLongitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
         AddXMLNode(cRoot, XML_NIGHT_TIME, this.NightTime.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
         AddXMLNode(cRoot, XML_NUMBER_OF_LANDINGS, this.NumberOfLandings.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_MAXIMUM_SPEED, this.MaximumSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_MAXIMUM_ALTITUDE, this.MaximumAltitude.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
-        AddXMLNode(cRoot, XML_DISTANCE, this.Distance.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_MAXIMUM_SPEED, this.MaximumSpeed.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_MAXIMUM_ALTITUDE, this.MaximumAltitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
+        AddXMLNode(cRoot, XML_DISTANCE, this.Distance.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
         // Boolean text is "True" or "False", and ReadXMLNodeAsBoolean must accept that form.
         AddXMLNode(cRoot, XML_CROSSCOUNTRY, this.CrossCountry.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
         // Only the free-text fields pass true to AddXMLNode, while the numeric fields pass false.

@@ -71,9 +71,9 @@ namespace Dorsara.Gps.Nmea
 		#region Internal Functions
 
 		/// <summary>
-		/// Parses the integer part and the digits after the point separately, then adds them. For
-		/// example "12.5" gives 12 + 5 / 10^1 = 12.5, and "3." gives 3 + 0. Anything IsNumeric
-		/// rejects returns 0 rather than throwing.
+		/// Parses the integer part and the digits after the point separately, then combines them. For
+		/// example "12.5" gives 12 + 5 / 10^1 = 12.5, "-12.5" gives -12 - 0.5, and "3." gives 3 + 0.
+		/// Anything IsNumeric rejects returns 0 rather than throwing.
 		/// </summary>
 		internal double FormatNumber(string Number)
 		{
@@ -106,7 +106,8 @@ namespace Dorsara.Gps.Nmea
 							dblTemp = Convert.ToDouble(strTemp, CultureInfo.InvariantCulture);
 							dblTemp = dblTemp / (double)(Math.Pow(10,(double)j));
 						}
-						lngRetVal = lngRetVal + dblTemp;
+						// The fraction carries the number's sign: "-34.2" is -34 - 0.2.
+						lngRetVal = Number.Trim().StartsWith("-") ? lngRetVal - dblTemp : lngRetVal + dblTemp;
 					}
 					else
 					{
