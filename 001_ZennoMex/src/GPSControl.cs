@@ -209,7 +209,7 @@ namespace ZennoMex
         /// Builds GPX 1.1 text by string concatenation. The metadata is stamped with the current
         /// UTC time, then every waypoint becomes a wpt element, then the whole tracklog becomes one
         /// trk with a single trkseg. Track times go through ConvertGarminTime, while waypoint times
-        /// are the raw Timestamp integer.
+        /// are the raw Timestamp integer, in cmt, where DownloadGPXWaypoints reads it.
         /// </summary>
         public string BuildGPXFile(Tracklog firsttrack, WaypointCollection GarWpts)
         {
@@ -228,8 +228,8 @@ namespace ZennoMex
             {
                 sbdoc.Append(@"<wpt lat=" + @"""" + wpt.Latitude.ToString() + @"""" + @" lon=" + @"""" + wpt.Longitude.ToString() + @"""" + @">").AppendLine();
                 sbdoc.Append(@"<ele>" + wpt.Altitude.ToString() + "</ele>").AppendLine();
-                sbdoc.Append(@"<time>" + wpt.Timestamp.ToString() + @"</time>").AppendLine();
                 sbdoc.Append(@"<name>" + wpt.Identifier + @"</name>").AppendLine();
+                sbdoc.Append(@"<cmt>" + wpt.Timestamp.ToString() + @"</cmt>").AppendLine();
                 sbdoc.Append(@"</wpt>").AppendLine();
             }
 

@@ -1,0 +1,171 @@
+// The add-in's button in the stand-in host (issue 3): ZennoMex.RetrieveGPSData.OnClick with no unit
+// on COM1, a folder presented as a Garmin USB disk through the USBNames stand-in
+// (stubs/USBNames/present-disk.sh), and the save dialog and message box answered in-process.
+// Needs MONO_IOMAP=all (the add-in builds paths with backslashes) and an X display (xvfb-run).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using ESRI.ArcGISExplorer.Geometry;
+using ESRI.ArcGISExplorer.Mapping;
+using Xunit;
+using Host = ESRI.ArcGISExplorer.Application.Application;
+
+namespace Dorsara.Tests
+{
+    public class AddInTests : IDisposable
+    {
+        private static readonly XNamespace Gpx = "http://www.topografix.com/GPX/1/1";
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "addin-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> m_shown = new List<string>();
+
+        public AddInTests()
+        {
+            Directory.CreateDirectory(Path.Combine(m_dir, "out"));
+            Host.ActiveMapDisplay = new MapDisplay();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("USBNAMES_ROOT", null);
+            Directory.Delete(m_dir, true);
+        }
+
+        [Fact]
+        public void UsbDiskTrackAndInRangeWaypointsAreSavedAndFiledOnTheMap()
+        {
+            PresentGarminDisk();
+            string saved = Path.Combine(m_dir, "out", "x.gpx");
+
+            Click(form => { FileNameBox(form).Text = saved; DialogButton(form, "Save").PerformClick(); });
+
+            Assert.Equal(new[] { "Save gpx file" }, m_shown);
+            XDocument gpx = XDocument.Load(saved);
+            Assert.Equal(new[] { "Hut", "Lake" }, gpx.Descendants(Gpx + "wpt").Select(w => (string)w.Element(Gpx + "name")));
+            Assert.Equal("Ridge walk", (string)gpx.Descendants(Gpx + "trk").Single().Element(Gpx + "name"));
+            Assert.Equal(3, gpx.Descendants(Gpx + "trkpt").Count());
+
+            Folder logs = (Folder)Host.ActiveMapDisplay.Map.ChildItems.Single();
+            Folder x = (Folder)logs.ChildItems.Single();
+            Assert.Equal("GPS Logs", logs.Name);
+            Assert.Equal("x", x.Name);
+            Note[] notes = x.ChildItems.Cast<Note>().ToArray();
+            Assert.Equal(new[] { "Hut", "Lake", "Ridge walk" }, notes.Select(n => n.Name));
+            Point hut = (Point)notes[0].Graphic.Geometry;
+            Assert.Equal(new[] { 46.505, 7.255, 1520 }, new[] { hut.Y, hut.X, hut.Z });
+            Assert.Equal(new[] { "1083412800", "1083499200" }, notes.Take(2).Select(n => n.Popup.Content));
+            Assert.All(notes.Take(2), n => Assert.Equal("Marker.Flag.Green", n.Graphic.Symbol.Name));
+            Assert.Equal("Line.Solid.Orange", notes[2].Graphic.Symbol.Name);
+            Assert.Equal(new[] { 7.25, 7.26, 7.27 }, ((Polyline)notes[2].Graphic.Geometry).Points.Select(p => p.X));
+        }
+
+        [Fact]
+        public void NoUnitAndNoGarminDiskShowsTheErrorAndLeavesMapAndDiskAlone()
+        {
+            Directory.CreateDirectory(Path.Combine(m_dir, "root", "proc"));
+            Directory.CreateDirectory(Path.Combine(m_dir, "root", "sys", "block"));
+            File.WriteAllText(Path.Combine(m_dir, "root", "proc", "mounts"), "");
+            Environment.SetEnvironmentVariable("USBNAMES_ROOT", Path.Combine(m_dir, "root"));
+
+            Click(form => form.Close());
+
+            Assert.Equal(new[] { "ERROR: No compatible USB device found." }, m_shown);
+            Assert.Empty(Host.ActiveMapDisplay.Map.ChildItems);
+        }
+
+        [Fact]
+        public void SaveWithEmptyNameThenCancelWritesNothingAndLeavesTheMap()
+        {
+            PresentGarminDisk();
+
+            Click(form => { DialogButton(form, "Save").PerformClick(); DialogButton(form, "Cancel").PerformClick(); });
+
+            Assert.Equal(new[] { "Save gpx file" }, m_shown);
+            Assert.Empty(Directory.GetFiles(Path.Combine(m_dir, "out")));
+            Assert.Empty(Host.ActiveMapDisplay.Map.ChildItems);
+        }
+
+        /// <summary>
+        /// Clicks the button; each window it opens is noted in m_shown (a message box as
+        /// "caption: text") and handed to answer.
+        /// </summary>
+        private void Click(Action<Form> answer)
+        {
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                {
+                    return;
+                }
+                object text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(form);
+                m_shown.Add(text == null ? form.Text : form.Text + ": " + text);
+                answer(form);
+            };
+            timer.Start();
+            try
+            {
+                new ZennoMex.RetrieveGPSData().OnClick();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+        }
+
+        private static ComboBox FileNameBox(Form dialog)
+        {
+            return dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
+        }
+
+        private static Button DialogButton(Form dialog, string text)
+        {
+            return dialog.Controls.OfType<Button>().Single(b => b.Text == text);
+        }
+
+        /// <summary>
+        /// Lays out m_dir/disk as a Garmin unit's disk (a track over 1-2 May 2024 in its output
+        /// file, waypoint files in its input folder written on 1 May, 2 May and 5 May) and presents
+        /// it as mounted through the USBNames stand-in.
+        /// </summary>
+        private void PresentGarminDisk([CallerFilePath] string thisFile = "")
+        {
+            string disk = Path.Combine(m_dir, "disk");
+            Directory.CreateDirectory(Path.Combine(disk, "Garmin", "GPX", "Current"));
+            File.WriteAllText(Path.Combine(disk, "Garmin", "GarminDevice.xml"),
+                "<Device xmlns='http://www.garmin.com/xmlschemas/GarminDevice/v2'><MassStorageMode><DataType><Name>GPSData</Name>" +
+                "<File><Location><Path>Garmin/GPX/Current</Path><BaseName>Current</BaseName><FileExtension>gpx</FileExtension></Location><TransferDirection>OutputFromUnit</TransferDirection></File>" +
+                "<File><Location><Path>Garmin/GPX</Path><FileExtension>gpx</FileExtension></Location><TransferDirection>InputToUnit</TransferDirection></File>" +
+                "</DataType></MassStorageMode></Device>");
+            File.WriteAllText(Path.Combine(disk, "Garmin", "GPX", "Current", "Current.gpx"),
+                "<gpx xmlns='http://www.topografix.com/GPX/1/1' version='1.1'><trk><name>Ridge walk</name><trkseg>" +
+                "<trkpt lat='46.5' lon='7.25'><ele>1500</ele><time>2024-05-01T12:00:00Z</time></trkpt>" +
+                "<trkpt lat='46.51' lon='7.26'><ele>1550</ele><time>2024-05-01T13:00:00Z</time></trkpt>" +
+                "<trkpt lat='46.52' lon='7.27'><ele>1600</ele><time>2024-05-02T12:00:00Z</time></trkpt></trkseg></trk></gpx>");
+            WaypointFile(disk, "Hut", "46.505", "7.255", "1520", 1083412800, new DateTime(2024, 5, 1, 15, 0, 0));
+            WaypointFile(disk, "Lake", "46.515", "7.265", "1580", 1083499200, new DateTime(2024, 5, 2, 9, 0, 0));
+            WaypointFile(disk, "Old", "45", "7", "400", 1083844800, new DateTime(2024, 5, 5, 12, 0, 0));
+
+            string script = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "stubs", "USBNames", "present-disk.sh");
+            using (Process run = Process.Start(new ProcessStartInfo("sh", "\"" + script + "\" \"" + Path.Combine(m_dir, "root") + "\" \"" + disk + "\"") { UseShellExecute = false }))
+            {
+                run.WaitForExit();
+                Assert.Equal(0, run.ExitCode);
+            }
+            Environment.SetEnvironmentVariable("USBNAMES_ROOT", Path.Combine(m_dir, "root"));
+        }
+
+        private static void WaypointFile(string disk, string name, string lat, string lon, string ele, int timestamp, DateTime written)
+        {
+            string file = Path.Combine(disk, "Garmin", "GPX", name + ".gpx");
+            File.WriteAllText(file, "<gpx xmlns='http://www.topografix.com/GPX/1/1' version='1.1'><wpt lat='" + lat + "' lon='" + lon + "'><ele>" + ele +
+                "</ele><name>" + name + "</name><cmt>" + timestamp + "</cmt></wpt></gpx>");
+            File.SetLastWriteTime(file, written);
+        }
+    }
+}
