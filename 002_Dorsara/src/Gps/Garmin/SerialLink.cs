@@ -86,8 +86,8 @@ namespace Dorsara.Gps.Garmin
 		/// </summary>
 		internal SerialLink() 
 		{
-			// Incoming bytes go straight into the ring buffer on the serial port's event thread,
-			// apart from the reader's thread.
+			// Incoming bytes go into the ring buffer on the serial port's event thread, and at the
+			// start of each ReceivePacket, since Mono raises no DataReceived.
 			m_commPort.DataReceived += new SerialDataReceivedEventHandler(this.m_commPort_DataReceived);	
 		}
 		#endregion
@@ -359,6 +359,8 @@ namespace Dorsara.Gps.Garmin
 		/// </summary>
 		/// <param name="source"></param>
 		/// <param name="eargs"></param>
+		// Synchronized: the event thread and ReceivePacket take turns, so bytes keep their order.
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		internal void m_commPort_DataReceived(object source,SerialDataReceivedEventArgs eargs)
 		{
 			// BytesToRead can be 0 when the event fires late, giving an empty array that is
@@ -410,6 +412,9 @@ namespace Dorsara.Gps.Garmin
 
 			try
 			{
+				// Mono never raises DataReceived, so what the port holds is taken here as well
+				// (only when it holds something: Mono's Read of 0 bytes waits for data).
+				if (m_commPort.BytesToRead > 0) m_commPort_DataReceived(m_commPort, null);
 				//place a reader lock on the buffer
 				objReadWriteLock.AcquireReaderLock(Timeout.Infinite);
 				// Scans a copy of the read pointer; the shared pointer moves only when a full
