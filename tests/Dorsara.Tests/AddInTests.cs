@@ -15,6 +15,9 @@ using ESRI.ArcGISExplorer.Mapping;
 using Xunit;
 using Host = ESRI.ArcGISExplorer.Application.Application;
 
+// The tests share the process's working directory, its environment and the host's one map.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Dorsara.Tests
 {
     public class AddInTests : IDisposable
@@ -41,7 +44,7 @@ namespace Dorsara.Tests
             PresentGarminDisk();
             string saved = Path.Combine(m_dir, "out", "x.gpx");
 
-            Click(form => { FileNameBox(form).Text = saved; DialogButton(form, "Save").PerformClick(); });
+            Click(form => { FileNameBox(form).Text = saved; DialogButton(form, "Save").PerformClick(); }, m_shown);
 
             Assert.Equal(new[] { "Save gpx file" }, m_shown);
             XDocument gpx = XDocument.Load(saved);
@@ -71,7 +74,7 @@ namespace Dorsara.Tests
             File.WriteAllText(Path.Combine(m_dir, "root", "proc", "mounts"), "");
             Environment.SetEnvironmentVariable("USBNAMES_ROOT", Path.Combine(m_dir, "root"));
 
-            Click(form => form.Close());
+            Click(form => form.Close(), m_shown);
 
             Assert.Equal(new[] { "ERROR: No compatible USB device found." }, m_shown);
             Assert.Empty(Host.ActiveMapDisplay.Map.ChildItems);
@@ -82,7 +85,7 @@ namespace Dorsara.Tests
         {
             PresentGarminDisk();
 
-            Click(form => { DialogButton(form, "Save").PerformClick(); DialogButton(form, "Cancel").PerformClick(); });
+            Click(form => { DialogButton(form, "Save").PerformClick(); DialogButton(form, "Cancel").PerformClick(); }, m_shown);
 
             Assert.Equal(new[] { "Save gpx file" }, m_shown);
             Assert.Empty(Directory.GetFiles(Path.Combine(m_dir, "out")));
@@ -90,10 +93,10 @@ namespace Dorsara.Tests
         }
 
         /// <summary>
-        /// Clicks the button; each window it opens is noted in m_shown (a message box as
+        /// Clicks the button; each window it opens is noted in shown (a message box as
         /// "caption: text") and handed to answer.
         /// </summary>
-        private void Click(Action<Form> answer)
+        internal static void Click(Action<Form> answer, List<string> shown)
         {
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
@@ -104,7 +107,7 @@ namespace Dorsara.Tests
                     return;
                 }
                 object text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(form);
-                m_shown.Add(text == null ? form.Text : form.Text + ": " + text);
+                shown.Add(text == null ? form.Text : form.Text + ": " + text);
                 answer(form);
             };
             timer.Start();
@@ -118,12 +121,12 @@ namespace Dorsara.Tests
             }
         }
 
-        private static ComboBox FileNameBox(Form dialog)
+        internal static ComboBox FileNameBox(Form dialog)
         {
             return dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
         }
 
-        private static Button DialogButton(Form dialog, string text)
+        internal static Button DialogButton(Form dialog, string text)
         {
             return dialog.Controls.OfType<Button>().Single(b => b.Text == text);
         }

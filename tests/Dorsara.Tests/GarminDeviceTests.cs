@@ -5,6 +5,7 @@
 // Needs stubs/bin/libptyshim.so in LD_PRELOAD of the test process (Mono's modem-line ioctls on a
 // pty) and an X display (xvfb-run).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -92,7 +93,7 @@ namespace Dorsara.Tests
             StartUnit();
             Host.ActiveMapDisplay = new MapDisplay();
 
-            ClickAndSaveAs(saved);
+            AddInTests.Click(form => { AddInTests.FileNameBox(form).Text = saved; AddInTests.DialogButton(form, "Save").PerformClick(); }, new List<string>());
 
             XDocument file = XDocument.Load(saved);
             Assert.Equal(new[] { "HUT", "OPERA" }, file.Descendants(gpx + "wpt").Select(w => (string)w.Element(gpx + "name")));
@@ -160,38 +161,6 @@ namespace Dorsara.Tests
             Stopwatch watch = Stopwatch.StartNew();
             Assert.Throws<DataTransferException>(call);
             Assert.InRange(watch.Elapsed.TotalSeconds, 0, seconds);
-        }
-
-        /// <summary>
-        /// Clicks the add-in's button and answers its save dialog with file (any other window is
-        /// closed).
-        /// </summary>
-        private static void ClickAndSaveAs(string file)
-        {
-            Timer timer = new Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
-                ComboBox name = form?.Controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
-                if (name != null)
-                {
-                    name.Text = file;
-                    form.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
-                }
-                else
-                {
-                    form?.Close();
-                }
-            };
-            timer.Start();
-            try
-            {
-                new ZennoMex.RetrieveGPSData().OnClick();
-            }
-            finally
-            {
-                timer.Stop();
-            }
         }
 
         /// <summary>
