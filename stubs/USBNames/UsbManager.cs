@@ -42,6 +42,7 @@ namespace USBNames
                 root = "/";
             }
             string sysBlock = Path.Combine(root, "sys/block");
+            int rootLength = RealPath(root).TrimEnd('/').Length;
             UsbDiskCollection disks = new UsbDiskCollection();
 
             foreach (string line in File.ReadAllLines(Path.Combine(root, "proc/mounts")))
@@ -56,7 +57,7 @@ namespace USBNames
                 foreach (string disk in Directory.GetDirectories(sysBlock))
                 {
                     if ((Path.GetFileName(disk) == device || Directory.Exists(Path.Combine(disk, device)))
-                        && RealPath(disk).Substring(RealPath(root).TrimEnd('/').Length).Contains("/usb"))
+                        && RealPath(disk).Substring(rootLength).Contains("/usb"))
                     {
                         string model = ReadValue(Path.Combine(disk, "device/vendor")) + " " + ReadValue(Path.Combine(disk, "device/model"));
                         // The mount table writes a space in a path as \040 (octal).
