@@ -94,21 +94,29 @@ namespace Dorsara.Tests
 
         /// <summary>
         /// Clicks the button; each window it opens is noted in shown (a message box as
-        /// "caption: text") and handed to answer.
+        /// "caption: text") and handed to answer. A window opened over another one is not
+        /// expected: both are closed, so that the test fails instead of waiting.
         /// </summary>
         internal static void Click(Action<Form> answer, List<string> shown)
         {
             Timer timer = new Timer { Interval = 200 };
+            HashSet<Form> answered = new HashSet<Form>();
             timer.Tick += (sender, e) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                Form[] open = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray();
+                Form form = open.LastOrDefault(f => !answered.Contains(f));
                 if (form == null)
                 {
                     return;
                 }
+                answered.Add(form);
                 object text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(form);
                 shown.Add(text == null ? form.Text : form.Text + ": " + text);
-                answer(form);
+                foreach (Form over in open.Reverse().Where(f => f != open[0]))
+                {
+                    over.BeginInvoke(new Action(over.Close));
+                }
+                open[0].BeginInvoke(open.Length == 1 ? (Action)(() => answer(form)) : open[0].Close);
             };
             timer.Start();
             try
