@@ -15,7 +15,8 @@ using ESRI.ArcGISExplorer.Mapping;
 using Xunit;
 using Host = ESRI.ArcGISExplorer.Application.Application;
 
-// The tests share the process's working directory, its environment and the host's one map.
+// The tests share the process's working directory (SaveToShape and the COM1 tests change it), its
+// environment and the host's one map, so they all run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Dorsara.Tests

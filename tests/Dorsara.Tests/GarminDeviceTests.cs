@@ -22,15 +22,6 @@ using Host = ESRI.ArcGISExplorer.Application.Application;
 
 namespace Dorsara.Tests
 {
-    /// <summary>
-    /// The working directory is the process's: these tests run alone.
-    /// </summary>
-    [CollectionDefinition("COM1 in the working directory", DisableParallelization = true)]
-    public class Com1Collection
-    {
-    }
-
-    [Collection("COM1 in the working directory")]
     public class GarminDeviceTests : IDisposable
     {
         private const int SIGTERM = 15, SIGCONT = 18, SIGSTOP = 19;

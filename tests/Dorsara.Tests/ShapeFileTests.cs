@@ -15,11 +15,6 @@ using Xunit;
 
 namespace Dorsara.Tests
 {
-    // SaveToShape changes the process's current directory, so these run alone.
-    [CollectionDefinition("CurrentDirectory", DisableParallelization = true)]
-    public class CurrentDirectoryCollection { }
-
-    [Collection("CurrentDirectory")]
     public class ShapeFileTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "dorsara-shp-" + Guid.NewGuid().ToString("N"));
