@@ -45,7 +45,7 @@ namespace Dorsara.Tests
             PresentGarminDisk();
             string saved = Path.Combine(m_dir, "out", "x.gpx");
 
-            Click(form => { FileNameBox(form).Text = saved; DialogButton(form, "Save").PerformClick(); }, m_shown);
+            Click(form => SaveAs(form, saved), m_shown);
 
             Assert.Equal(new[] { "Save gpx file" }, m_shown);
             XDocument gpx = XDocument.Load(saved);
@@ -130,12 +130,16 @@ namespace Dorsara.Tests
             }
         }
 
-        internal static ComboBox FileNameBox(Form dialog)
+        /// <summary>
+        /// Types the file's full path into the save dialog and clicks Save.
+        /// </summary>
+        internal static void SaveAs(Form dialog, string file)
         {
-            return dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
+            dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;
+            DialogButton(dialog, "Save").PerformClick();
         }
 
-        internal static Button DialogButton(Form dialog, string text)
+        private static Button DialogButton(Form dialog, string text)
         {
             return dialog.Controls.OfType<Button>().Single(b => b.Text == text);
         }

@@ -84,7 +84,7 @@ namespace Dorsara.Tests
             StartUnit();
             Host.ActiveMapDisplay = new MapDisplay();
 
-            AddInTests.Click(form => { AddInTests.FileNameBox(form).Text = saved; AddInTests.DialogButton(form, "Save").PerformClick(); }, new List<string>());
+            AddInTests.Click(form => AddInTests.SaveAs(form, saved), new List<string>());
 
             XDocument file = XDocument.Load(saved);
             Assert.Equal(new[] { "HUT", "OPERA" }, file.Descendants(gpx + "wpt").Select(w => (string)w.Element(gpx + "name")));
