@@ -11,7 +11,9 @@
  *                                                    written in the SQL text, or ? for the next
  *                                                    bound string parameter (bound as UTF-16,
  *                                                    SQL_C_WCHAR; unixODBC passes it on to this
- *                                                    ANSI driver as SQL_C_CHAR)
+ *                                                    ANSI driver as SQL_C_CHAR); a number
+ *                                                    too wide for N(19,8) is written in
+ *                                                    exponent form, e.g. 1.000000000000E+25
  *
  * Any other statement is refused with an error. Diagnostics go back through SQLError. Helpers are
  * static: an exported name called from inside the driver would bind to libodbc's copy.
@@ -355,11 +357,17 @@ static int exec_insert(stmt_t *s, const char *p)
         } else {
             char *end;
             double d = strtod(value, &end);
+            int prec = fields[j].width - 7;
             if (*end || fields[j].type != 'N') {
                 set_diag(&s->diag, "22018", "INSERT: a number goes into a numeric column only");
                 goto fail;
             }
-            if (snprintf(num, sizeof num, "%*.*f", fields[j].width, fields[j].decimals, d) > fields[j].width) {
+            /* A number too wide in fixed notation is written in exponent form, as dBASE III
+               does, with as many digits as the column holds (-d.dddE+dd takes 7 besides them). */
+            if (snprintf(num, sizeof num, "%*.*f", fields[j].width, fields[j].decimals, d) > fields[j].width)
+                while (prec >= 0 && snprintf(num, sizeof num, "%*.*E", fields[j].width, prec, d) > fields[j].width)
+                    prec--;
+            if (prec < 0) {
                 set_diag(&s->diag, "22003", "INSERT: number too wide for the column");
                 goto fail;
             }

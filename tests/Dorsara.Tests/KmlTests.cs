@@ -61,13 +61,13 @@ namespace Dorsara.Tests
                 Assert.Equal(new[] { "HOME", "PUB" }, Values(kml, "name"));
                 Assert.Equal(new[] { "At HOME", "At PUB" }, Values(kml, "description"));
                 Assert.Equal(new[] { "-1.25,53.5,101.5", "-1.375,53.625,99" }, Values(kml, "coordinates"));
-                Assert.Equal(new[] { "80123456", "80123456" }, Values(kml, "color"));
+                Assert.Equal(new[] { "80563412", "80563412" }, Values(kml, "color"));
 
                 kml = XDocument.Load(Path.Combine(folder, "routes.kml"));
                 Assert.Equal(new[] { "TO TOWN" }, Values(kml, "name"));
                 Assert.Equal(new[] { "-1.25,53.5,101.5 -1.5,53.75,80 -1.625,53.875,60.5" },
                     kml.Descendants(Kml + "LineString").Select(e => e.Element(Kml + "coordinates").Value));
-                Assert.Equal(new[] { "80123456", "80123456" }, Values(kml, "color"));
+                Assert.Equal(new[] { "80563412", "80563412" }, Values(kml, "color"));
                 Assert.Equal(new[] { "3" }, Values(kml, "width"));
 
                 kml = XDocument.Load(Path.Combine(folder, "tracklogs.kml"));

@@ -28,8 +28,8 @@ namespace Dorsara.Tests
             while (!File.Exists(Path.Combine(dir, "stubs", "bin", "odbcinst.ini")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             Environment.SetEnvironmentVariable("ODBCSYSINI", Path.Combine(dir, "stubs", "bin"));
-            // Numbers go into the SQL text through ToString.
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            // Numbers go into the SQL text with '.' under a decimal-comma culture too.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
         }
 
         public void Dispose()
@@ -45,7 +45,7 @@ namespace Dorsara.Tests
         {
             var waypoints = new WaypointCollection();
             waypoints.Add(new Waypoint { Identifier = "Home-1", Comment = "Oak TREE 2", Symbol = 18, Altitude = 12.5f, Latitude = 52.5, Longitude = -1.25 });
-            waypoints.Add(new Waypoint { Identifier = "CAMP", Comment = "", Symbol = 151, Altitude = 300f, Latitude = 53.75, Longitude = -2.5 });
+            waypoints.Add(new Waypoint { Identifier = "CAMP", Comment = "", Symbol = 151, Altitude = 300f, Depth = 1.0e25f, Latitude = 53.75, Longitude = -2.5 });
             waypoints.Add(new Waypoint { Identifier = "PEAK 3", Comment = "Summit", Symbol = 7, Altitude = -4f, Latitude = 51.0, Longitude = 0.5 });
 
             new GarminDevice().SaveToShape(waypoints, m_folder, "WPTS", Dorsara.Gis.Shape.Projection.Geographic);
@@ -72,6 +72,8 @@ namespace Dorsara.Tests
             Assert.Equal(new[] { "18.00000000", "151.00000000", "7.00000000" }, rows.ConvertAll(r => r["SYMBOL"]));
             Assert.Equal(new[] { "12.50000000", "300.00000000", "-4.00000000" }, rows.ConvertAll(r => r["ALTITUDE"]));
             Assert.Equal(new[] { "52.50000000", "53.75000000", "51.00000000" }, rows.ConvertAll(r => r["Y"]));
+            // 1.0e25, the link protocol's "not valid", is too wide for N(19,8) in fixed notation.
+            Assert.Equal(new[] { 0f, 1.0e25f, 0f }, rows.ConvertAll(r => (float)double.Parse(r["DEPTH"], CultureInfo.InvariantCulture)));
             Assert.Equal(new[] { "-1.25000000", "-2.50000000", "0.50000000" }, rows.ConvertAll(r => r["X"]));
         }
 

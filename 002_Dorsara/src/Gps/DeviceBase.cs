@@ -671,9 +671,9 @@ namespace Dorsara.Gps {
         /// <param name="waypoints"></param>
         public void SaveToKml(WaypointCollection waypoints, string folder, string filename, System.Drawing.Color color) {
           string strWaypointsXml = waypoints.ToXml();
-          // Builds the colour as alpha, red, green, blue in two hex digits each, e.g. opaque pure
-          // red gives "FFFF0000".
-          string KMLColor = color.A.ToString("X2") + color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
+          // Builds the colour as alpha, blue, green, red in two hex digits each (KML's aabbggrr),
+          // e.g. opaque pure red gives "FF0000FF".
+          string KMLColor = color.A.ToString("X2") + color.B.ToString("X2") + color.G.ToString("X2") + color.R.ToString("X2");
           XsltArgumentList parameters = new XsltArgumentList();
           parameters.AddParam("lineColor", "", KMLColor);
           parameters.AddParam("polyColor", "", KMLColor);
@@ -697,7 +697,7 @@ namespace Dorsara.Gps {
         /// <param name="routes"></param>
         public void SaveToKml(RouteCollection routes, string folder, string filename, System.Drawing.Color color, int width) {
             string strRoutesXml = routes.ToXml();
-            string KMLColor = color.A.ToString("X2") + color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
+            string KMLColor = color.A.ToString("X2") + color.B.ToString("X2") + color.G.ToString("X2") + color.R.ToString("X2");
             XsltArgumentList parameters = new XsltArgumentList();
             parameters.AddParam("lineColor", "", KMLColor);
             parameters.AddParam("polyColor", "", KMLColor);
@@ -720,7 +720,7 @@ namespace Dorsara.Gps {
         /// <param name="tracklogs"></param>
         public void SaveToKml(TracklogCollection tracklogs, string folder, string filename, System.Drawing.Color color, int width) {
             string strTracklogsXml = tracklogs.ToXml();
-            string KMLColor = color.A.ToString("X2") + color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
+            string KMLColor = color.A.ToString("X2") + color.B.ToString("X2") + color.G.ToString("X2") + color.R.ToString("X2");
             XsltArgumentList parameters = new XsltArgumentList();
             parameters.AddParam("lineColor", "", KMLColor);
             parameters.AddParam("polyColor", "", KMLColor);

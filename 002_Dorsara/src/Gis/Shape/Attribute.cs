@@ -64,11 +64,12 @@ namespace Dorsara.Gis.Shape
         { get { return m_enuType; } }
 
         /// <summary>
-        /// The value in the current culture's format; a null string gives an empty one.
+        /// The value in the invariant culture's format, as SQL literals take it; a null string
+        /// gives an empty one.
         /// </summary>
         public override string ToString()
         {
-            return (m_objValue == null) ? "" : m_objValue.ToString();
+            return (m_objValue == null) ? "" : System.Convert.ToString(m_objValue, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         #endregion
