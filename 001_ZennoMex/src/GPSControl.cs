@@ -14,6 +14,8 @@ using System.Xml.Linq;
 using System.Xml;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Security;
 using System.Text;
 using System.Windows.Forms;
 
@@ -208,8 +210,9 @@ namespace ZennoMex
         /// <summary>
         /// Builds GPX 1.1 text by string concatenation. The metadata is stamped with the current
         /// UTC time, then every waypoint becomes a wpt element, then the whole tracklog becomes one
-        /// trk with a single trkseg. Track times go through ConvertGarminTime, while waypoint times
-        /// are the raw Timestamp integer, in cmt, where DownloadGPXWaypoints reads it.
+        /// trk with a single trkseg. Numbers are written in the invariant culture and names are
+        /// escaped for XML. Track times go through ConvertGarminTime, while waypoint times are the
+        /// raw Timestamp integer, in cmt, where DownloadGPXWaypoints reads it.
         /// </summary>
         public string BuildGPXFile(Tracklog firsttrack, WaypointCollection GarWpts)
         {
@@ -220,27 +223,27 @@ namespace ZennoMex
             sbdoc.Append(@"<text>Garmin International</text>").AppendLine();
             sbdoc.Append(@"</link>").AppendLine();
             sbdoc.Append(@"<time>");
-            sbdoc.Append(System.DateTime.UtcNow.ToString());
+            sbdoc.Append(System.DateTime.UtcNow.ToString("s") + "Z");
             sbdoc.Append(@"</time>").AppendLine();
             sbdoc.Append(@"</metadata>").AppendLine();
 
             foreach (Waypoint wpt in GarWpts)
             {
-                sbdoc.Append(@"<wpt lat=" + @"""" + wpt.Latitude.ToString() + @"""" + @" lon=" + @"""" + wpt.Longitude.ToString() + @"""" + @">").AppendLine();
-                sbdoc.Append(@"<ele>" + wpt.Altitude.ToString() + "</ele>").AppendLine();
-                sbdoc.Append(@"<name>" + wpt.Identifier + @"</name>").AppendLine();
+                sbdoc.Append(@"<wpt lat=" + @"""" + wpt.Latitude.ToString(CultureInfo.InvariantCulture) + @"""" + @" lon=" + @"""" + wpt.Longitude.ToString(CultureInfo.InvariantCulture) + @"""" + @">").AppendLine();
+                sbdoc.Append(@"<ele>" + wpt.Altitude.ToString(CultureInfo.InvariantCulture) + "</ele>").AppendLine();
+                sbdoc.Append(@"<name>" + SecurityElement.Escape(wpt.Identifier) + @"</name>").AppendLine();
                 sbdoc.Append(@"<cmt>" + wpt.Timestamp.ToString() + @"</cmt>").AppendLine();
                 sbdoc.Append(@"</wpt>").AppendLine();
             }
 
             sbdoc.Append(@"<trk>").AppendLine();
-            sbdoc.Append(@"<name>" + firsttrack.Identifier + @"</name>").AppendLine();
+            sbdoc.Append(@"<name>" + SecurityElement.Escape(firsttrack.Identifier) + @"</name>").AppendLine();
             sbdoc.Append(@"<trkseg>").AppendLine();
             foreach (Trackpoint trkp in firsttrack.Trackpoints)
             {
-                sbdoc.Append(@"<trkpt lat=" + @"""" + trkp.Latitude.ToString() + @"""" + @" lon=" + @"""" + trkp.Longitude.ToString() + @"""" + @">").AppendLine();
-                sbdoc.Append(@"<ele>" + trkp.Altitude.ToString() + @"</ele>").AppendLine();
-                // Trackpoint Time holds seconds from the epoch, so it is turned into a date string
+                sbdoc.Append(@"<trkpt lat=" + @"""" + trkp.Latitude.ToString(CultureInfo.InvariantCulture) + @"""" + @" lon=" + @"""" + trkp.Longitude.ToString(CultureInfo.InvariantCulture) + @"""" + @">").AppendLine();
+                sbdoc.Append(@"<ele>" + trkp.Altitude.ToString(CultureInfo.InvariantCulture) + @"</ele>").AppendLine();
+                // Trackpoint Time holds seconds from the epoch, so it is turned into an xsd:dateTime
                 // here.
                 sbdoc.Append(@"<time>" + ConvertGarminTime(trkp.Time) + @"</time>").AppendLine();
                 sbdoc.Append(@"</trkpt>").AppendLine();
@@ -253,15 +256,15 @@ namespace ZennoMex
         }
 
         /// <summary>
-        /// Adds the timestamp as seconds to the fixed epoch and formats the result with the current
-        /// culture; 86400 gives the epoch plus one day. OnClick parses this string back with
-        /// Convert.ToDateTime under the same culture.
+        /// Adds the timestamp as seconds to the fixed epoch and formats the result as an xsd:dateTime
+        /// in UTC; 86400 gives "1990-01-01T00:00:00Z". OnClick parses this string back with
+        /// Convert.ToDateTime.
         /// </summary>
         public string ConvertGarminTime(int timestamp)
         {
             DateTime gt=new DateTime(1989,12,31,0,0,0,0);
             gt=gt.AddSeconds(timestamp);
-            return gt.ToString();
+            return gt.ToString("s") + "Z";
 
         }
 
@@ -298,8 +301,8 @@ namespace ZennoMex
 
 
         /// <summary>
-        /// Reads every wpt element in the GPX namespace anywhere in the document. The lat and lon
-        /// attributes are required, since a missing one throws. An absent ele, name or cmt becomes
+        /// Reads every wpt element in the GPX namespace anywhere in the document, numbers in the
+        /// invariant culture. The lat and lon attributes are required, since a missing one throws. An absent ele, name or cmt becomes
         /// null, which Convert turns into 0 for altitude and timestamp. The timestamp comes from
         /// cmt as an integer, so a cmt that is not a whole number throws.
         /// </summary>
@@ -328,9 +331,9 @@ namespace ZennoMex
             {
                 Waypoint builtWP = new Waypoint();
 
-                builtWP.Latitude = Convert.ToDouble(bp.Latitude);
-                builtWP.Longitude = Convert.ToDouble(bp.Longitude);
-                builtWP.Altitude = (float)Convert.ToDouble(bp.Elevation);
+                builtWP.Latitude = Convert.ToDouble(bp.Latitude, CultureInfo.InvariantCulture);
+                builtWP.Longitude = Convert.ToDouble(bp.Longitude, CultureInfo.InvariantCulture);
+                builtWP.Altitude = (float)Convert.ToDouble(bp.Elevation, CultureInfo.InvariantCulture);
                 builtWP.Identifier = bp.Name;
                 builtWP.Timestamp = Convert.ToInt32(bp.Dt);
 
@@ -369,8 +372,8 @@ namespace ZennoMex
 
 
         /// <summary>
-        /// Rebuilds a Tracklog from the first trk element only, and First throws when the document
-        /// has no track. Trackpoints from all of that track's segments are joined in document
+        /// Rebuilds a Tracklog from the first trk element only; a document with no track gives an
+        /// empty Tracklog. Trackpoints from all of that track's segments are joined in document
         /// order, each keeping only position and time.
         /// </summary>
         public Tracklog DownloadGPXTracks(XDocument gpxDoc)
@@ -405,13 +408,17 @@ namespace ZennoMex
                     }
             };
            //Just use the first track in the gpx file
-            var pts = trackpts.First();
+            var pts = trackpts.FirstOrDefault();
+            if (pts == null)
+            {
+                return gpxTracks;
+            }
 
             //Garmin times are seconds since the Garmin epoch (31 December 1989 00:00:00)
             long curLongTime;
             Trackpoint gpxTrkPt;
             long iGarminTime;
-            DateTime dtGarminStart= Convert.ToDateTime("31 December 1989 00:00:00");
+            DateTime dtGarminStart= Convert.ToDateTime("31 December 1989 00:00:00", CultureInfo.InvariantCulture);
             // Both instants are reduced to whole seconds since DateTime's zero point, so their
             // difference is the seconds-from-epoch value; a point one day after the epoch yields
             // 86400.
@@ -421,11 +428,11 @@ namespace ZennoMex
             foreach (var trkpt in pts.Segs)
             {
                 gpxTrkPt= new Trackpoint();
-                gpxTrkPt.Latitude = Convert.ToDouble(trkpt.Latitude);
-                gpxTrkPt.Longitude = Convert.ToDouble(trkpt.Longitude);
-                // Times are parsed with the current culture, so strings written by BuildGPXFile
-                // round-trip; a null time converts to DateTime.MinValue.
-                iGarminTime = Convert.ToDateTime(trkpt.Time).Ticks / TimeSpan.TicksPerSecond - curLongTime;
+                gpxTrkPt.Latitude = Convert.ToDouble(trkpt.Latitude, CultureInfo.InvariantCulture);
+                gpxTrkPt.Longitude = Convert.ToDouble(trkpt.Longitude, CultureInfo.InvariantCulture);
+                // GPX times are UTC, so they are read as UTC and strings written by BuildGPXFile
+                // round-trip; a trackpoint without a time gets 0, the epoch itself.
+                iGarminTime = trkpt.Time == null ? 0 : DateTime.Parse(trkpt.Time, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).Ticks / TimeSpan.TicksPerSecond - curLongTime;
                 // The int cast holds while a time lies within about 68 years of the epoch, since
                 // int tops out at 2,147,483,647 seconds.
                 gpxTrkPt.Time =(int) iGarminTime;

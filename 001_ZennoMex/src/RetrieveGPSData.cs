@@ -56,8 +56,9 @@ namespace ZennoMex
             {
                 gpsWysPts = gDevE.GetWaypoints();
                 TracklogCollection AllTracklogs = gDevE.GetTracklogs();
-                // Only the first tracklog the device returns is kept.
-                gpsTrkLog       = AllTracklogs[0];
+                // Only the first tracklog the device returns is kept; with none, the track stays
+                // empty and the waypoints are still saved.
+                if (AllTracklogs.Count > 0) gpsTrkLog = AllTracklogs[0];
             }
             else
                 if (ggpsAttributesArray[0] == "")
@@ -78,8 +79,9 @@ namespace ZennoMex
                     gpsTrkLog = gpsC.DownloadGPXTracks(gpxTracks);
 
                     //Use the start and end dates of the downloaded track as the dates to search
-                    //the files on the garmin device.
-                    DateTime firstTrkDate = Convert.ToDateTime(gpsC.ConvertGarminTime(gpsTrkLog.Trackpoints[0].Time));
+                    //the files on the garmin device. A track without points has no days, so no
+                    //waypoint file is taken.
+                    DateTime firstTrkDate = gpsTrkLog.Trackpoints.Count == 0 ? DateTime.MaxValue : Convert.ToDateTime(gpsC.ConvertGarminTime(gpsTrkLog.Trackpoints[0].Time));
                     // lastTrkDate ends as the last trackpoint, in order, whose day differs from
                     // the first point's day; if all points share one day, it stays equal to
                     // firstTrkDate. For points on days 1, 2, 3, 1 it is the day-3 point.

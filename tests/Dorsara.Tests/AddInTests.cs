@@ -68,6 +68,23 @@ namespace Dorsara.Tests
         }
 
         [Fact]
+        public void UsbDiskTrackWithoutPointsIsSavedAndFiledWithNoWaypoints()
+        {
+            PresentGarminDisk();
+            File.WriteAllText(Path.Combine(m_dir, "disk", "Garmin", "GPX", "Current", "Current.gpx"),
+                "<gpx xmlns='http://www.topografix.com/GPX/1/1' version='1.1'><trk><name>Rest day</name><trkseg></trkseg></trk></gpx>");
+            string saved = Path.Combine(m_dir, "out", "x.gpx");
+
+            Click(form => SaveAs(form, saved), m_shown);
+
+            XDocument gpx = XDocument.Load(saved);
+            Assert.Empty(gpx.Descendants(Gpx + "wpt"));
+            Assert.Equal("Rest day", (string)gpx.Descendants(Gpx + "trk").Single().Element(Gpx + "name"));
+            Folder x = (Folder)((Folder)Host.ActiveMapDisplay.Map.ChildItems.Single()).ChildItems.Single();
+            Assert.Equal(new[] { "Rest day" }, x.ChildItems.Select(n => n.Name));
+        }
+
+        [Fact]
         public void NoUnitAndNoGarminDiskShowsTheErrorAndLeavesMapAndDiskAlone()
         {
             Directory.CreateDirectory(Path.Combine(m_dir, "root", "proc"));

@@ -7,12 +7,15 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using System.Xml.Linq;
 using Dorsara.Gps;
 using ESRI.ArcGISExplorer.Geometry;
@@ -100,6 +103,54 @@ namespace Dorsara.Tests
             Point[] line = ((Polyline)notes[2].Graphic.Geometry).Points.ToArray();
             Assert.Equal(2, line.Length);
             Assert.InRange(line[1].X, -7.26 - 1e-6, -7.26 + 1e-6);
+        }
+
+        [Fact]
+        public void AddInWritesGpxThatLoadsBackUnderADecimalCommaCulture()
+        {
+            XNamespace gpx = "http://www.topografix.com/GPX/1/1";
+            string saved = Path.Combine(m_dir, "unit-log.gpx");
+            File.WriteAllText(Path.Combine(m_dir, "unit.gpx"), UnitGpx.Replace(">HUT<", ">FISH&amp;CHIP<").Replace("Ridge walk", "Ridge &lt;walk&gt;"));
+            StartUnit();
+            Host.ActiveMapDisplay = new MapDisplay();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AddInTests.Click(form => AddInTests.SaveAs(form, saved), new List<string>());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            XDocument file = XDocument.Load(saved);
+            XElement fish = file.Descendants(gpx + "wpt").First();
+            Assert.Equal("FISH&CHIP", (string)fish.Element(gpx + "name"));
+            Assert.InRange(XmlConvert.ToDouble((string)fish.Attribute("lat")), 46.505123 - 1e-6, 46.505123 + 1e-6);
+            Assert.Equal(1520.5, XmlConvert.ToDouble((string)fish.Element(gpx + "ele")));
+            Assert.Equal("Ridge <walk>", (string)file.Descendants(gpx + "trk").Single().Element(gpx + "name"));
+            XmlConvert.ToDateTime((string)file.Root.Element(gpx + "metadata").Element(gpx + "time"), XmlDateTimeSerializationMode.Utc);
+            Assert.Equal(new[] { "2024-05-01T12:00:00Z", "2024-05-01T13:00:00Z" }, file.Descendants(gpx + "trkpt").Select(t => (string)t.Element(gpx + "time")));
+            Note[] notes = ((Folder)((Folder)Host.ActiveMapDisplay.Map.ChildItems.Single()).ChildItems.Single()).ChildItems.Cast<Note>().ToArray();
+            Assert.Equal(new[] { "FISH&CHIP", "OPERA", "Ridge <walk>" }, notes.Select(n => n.Name));
+            Assert.InRange(((Polyline)notes[2].Graphic.Geometry).Points[1].Y, 46.51 - 1e-6, 46.51 + 1e-6);
+        }
+
+        [Fact]
+        public void AddInSavesAndFilesTheWaypointsOfAUnitWithoutTracks()
+        {
+            XNamespace gpx = "http://www.topografix.com/GPX/1/1";
+            string saved = Path.Combine(m_dir, "unit-log.gpx");
+            File.WriteAllText(Path.Combine(m_dir, "unit.gpx"), UnitGpx.Substring(0, UnitGpx.IndexOf("<trk>")) + "</gpx>");
+            StartUnit();
+            Host.ActiveMapDisplay = new MapDisplay();
+
+            AddInTests.Click(form => AddInTests.SaveAs(form, saved), new List<string>());
+
+            Assert.Equal(new[] { "HUT", "OPERA" }, XDocument.Load(saved).Descendants(gpx + "wpt").Select(w => (string)w.Element(gpx + "name")));
+            Note[] notes = ((Folder)((Folder)Host.ActiveMapDisplay.Map.ChildItems.Single()).ChildItems.Single()).ChildItems.Cast<Note>().ToArray();
+            Assert.Equal(new[] { "HUT", "OPERA" }, notes.Take(2).Select(n => n.Name));
         }
 
         [Fact]
