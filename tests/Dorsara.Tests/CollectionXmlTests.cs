@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Globalization;
+using System.Threading;
 using Dorsara.Gps;
 using Xunit;
 
@@ -171,6 +173,132 @@ namespace Dorsara.Tests
             FlightBookCollection flightBooksBack = new FlightBookCollection();
             flightBooksBack.XmlLoad(flightBooks.ToXml());
             Assert.True(flightBooks.Equals(flightBooksBack));
+        }
+
+        /// <summary>
+        /// Fault: XmlLoad took the document's first node for its root, so XML that began with a
+        /// declaration loaded nothing, without an error.
+        /// </summary>
+        [Fact]
+        public void XmlThatBeginsWithADeclarationLoads()
+        {
+            const string declaration = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
+            RouteCollection routes = new RouteCollection();
+            routes.XmlLoad(declaration + NewRoutes().ToXml());
+            Assert.True(NewRoutes().Equals(routes));
+            TracklogCollection tracklogs = new TracklogCollection();
+            tracklogs.XmlLoad(declaration + NewTracklogs().ToXml());
+            Assert.True(NewTracklogs().Equals(tracklogs));
+            TrackpointCollection trackpoints = new TrackpointCollection();
+            trackpoints.XmlLoad(declaration + NewTracklogs()[0].Trackpoints.ToXml());
+            Assert.True(NewTracklogs()[0].Trackpoints.Equals(trackpoints));
+            AlmanacCollection almanacs = new AlmanacCollection();
+            almanacs.XmlLoad(declaration + NewAlmanacs().ToXml());
+            Assert.True(NewAlmanacs().Equals(almanacs));
+            FlightBookCollection flightBooks = new FlightBookCollection();
+            flightBooks.XmlLoad(declaration + NewFlightBooks().ToXml());
+            Assert.True(NewFlightBooks().Equals(flightBooks));
+
+            Route route = new Route();
+            route.XmlLoad(declaration + NewRoutes()[0].ToXml());
+            Assert.True(NewRoutes()[0].Equals(route));
+            Tracklog tracklog = new Tracklog();
+            tracklog.XmlLoad(declaration + NewTracklogs()[0].ToXml());
+            Assert.True(NewTracklogs()[0].Equals(tracklog));
+            Trackpoint trackpoint = new Trackpoint();
+            trackpoint.XmlLoad(declaration + NewTracklogs()[0].Trackpoints[1].ToXml());
+            Assert.True(NewTracklogs()[0].Trackpoints[1].Equals(trackpoint));
+            FlightBook flightBook = new FlightBook();
+            flightBook.XmlLoad(declaration + NewFlightBooks()[0].ToXml());
+            Assert.True(NewFlightBooks()[0].Equals(flightBook));
+        }
+
+        /// <summary>
+        /// Fault: a missing element was read as an empty string, which the number and boolean
+        /// readers could not convert, instead of as the default.
+        /// </summary>
+        [Fact]
+        public void MissingElementsLoadAsTheDefault()
+        {
+            Route route = new Route();
+            route.XmlLoad("<gpsroute><identifier>R</identifier><gpswaypoints><gpswaypoint><identifier>A</identifier></gpswaypoint></gpswaypoints></gpsroute>");
+            Assert.Equal(0, route.Number);
+            Assert.True(new Waypoint { Identifier = "A", Comment = "", Icon = "", Subclass = "", RouteLinkSubclass = "" }.Equals(route.Waypoints[0]));
+
+            Tracklog tracklog = new Tracklog();
+            tracklog.XmlLoad("<gpstracklog><identifier>T</identifier></gpstracklog>");
+            Assert.Equal(new object[] { "T", (short)0, false, (short)0 }, new object[] { tracklog.Identifier, tracklog.Colour, tracklog.Display, tracklog.Index });
+        }
+
+        /// <summary>
+        /// Fault: the fix time was written and read in the machine's culture, so XML written under
+        /// one culture did not load under another.
+        /// </summary>
+        [Fact]
+        public void FixTimeWrittenUnderOneCultureLoadsUnderAnother()
+        {
+            Trackpoint point = new Trackpoint { Latitude = 53.5, FixDateTime = new DateTime(2026, 6, 1, 12, 30, 15) };
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            string xml;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                xml = point.ToXml();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Trackpoint back = new Trackpoint();
+            back.XmlLoad(xml);
+            Assert.True(point.Equals(back));
+        }
+
+        [Fact]
+        public void EqualsWithNullIsFalse()
+        {
+            object[] values = { new Position(), new Route(), new FlightBook(), new FlightBookCollection(), new ProductInfo(),
+                new TrackpointCollection(), new TracklogCollection(), NewRoutes() };
+            Assert.All(values, value => Assert.False(value.Equals(null)));
+        }
+
+        /// <summary>
+        /// Fault: the hash was cached on first use and kept when the values it rests on changed,
+        /// so objects that became equal hashed differently; a route's hash used its comment, which
+        /// Equals ignores, and a product's threw before its name and description were set.
+        /// </summary>
+        [Fact]
+        public void EqualObjectsHashAlikeAfterChanges()
+        {
+            AssertHashFollows(() => new Position { Latitude = 1.5, Longitude = 2.5 }, p => p.Latitude = 53.5);
+            AssertHashFollows(() => new Trackpoint { Latitude = 1.5, Longitude = 2.5 }, p => p.Longitude = -1.25);
+            AssertHashFollows(() => new Tracklog { Identifier = "B" }, t => t.Identifier = "ACTIVE LOG");
+            AssertHashFollows(() => new Route { Identifier = "R", Number = 2, Comment = "B" }, r => r.Identifier = "ROUTE");
+            AssertHashFollows(() => new FlightBook { TakeoffTime = 1000 }, f => f.LandingTime = 4600);
+            AssertHashFollows(() => new ProductInfo { ProductName = "B", ProductDescription = "T" }, p => p.ProductName = "C");
+            AssertHashFollows(() => new TrackpointCollection(), c => c.Add(new Trackpoint { Latitude = 53.5 }));
+            AssertHashFollows(() => { TracklogCollection c = new TracklogCollection(); c.Add(new Tracklog { Identifier = "A" }); return c; }, c => c.Add(new Tracklog { Identifier = "T" }));
+            AssertHashFollows(() => new RouteCollection(), c => c.XmlLoad(NewRoutes().ToXml()));
+            AssertHashFollows(() => new AlmanacCollection(), c => c.Add(new Almanac { SatelliteId = 3 }));
+            AssertHashFollows(() => { FlightBookCollection c = new FlightBookCollection(); c.Add(new FlightBook { TakeoffTime = 2 }); return c; }, c => c.Add(new FlightBook { TakeoffTime = 5 }));
+
+            Assert.Equal(new Route { Identifier = "R", Comment = "One" }.GetHashCode(), new Route { Identifier = "R", Comment = "Two" }.GetHashCode());
+            new ProductInfo().GetHashCode();
+        }
+
+        /// <summary>
+        /// Takes the hash of one object, applies change to it and to a fresh one, and checks that
+        /// the two, now equal, hash alike.
+        /// </summary>
+        static void AssertHashFollows<T>(Func<T> make, Action<T> change)
+        {
+            T changed = make();
+            changed.GetHashCode();
+            change(changed);
+            T fresh = make();
+            change(fresh);
+            Assert.True(changed.Equals(fresh));
+            Assert.Equal(fresh.GetHashCode(), changed.GetHashCode());
         }
     }
 }

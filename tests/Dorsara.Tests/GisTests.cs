@@ -1,4 +1,9 @@
 // Coordinate conversion (issue 2): Dorsara.Gis.Convert.ToEastingNorthing.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using Dorsara.Gis;
 using Dorsara.Gis.Coordinates;
 using Dorsara.Gis.Ellipsoids;
 using Dorsara.Gis.Projections;
@@ -31,6 +36,34 @@ namespace Dorsara.Tests
 
             Assert.InRange(en.Easting, easting - 0.002, easting + 0.002);
             Assert.InRange(en.Northing, northing - 0.002, northing + 0.002);
+        }
+
+        /// <summary>
+        /// Faults: the correction file's numbers were read in the machine's culture, and the file
+        /// was left open.
+        /// </summary>
+        [Fact]
+        public void GridCorrectionReadsTheFileUnderADecimalCommaCultureAndClosesIt()
+        {
+            // The four corners of cell 412, 256 (records 179869, 179870, 180571, 180570).
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(file, "179868,411000,256000,1,1,1,1\n179869,412000,256000,100.5,-80.25,50.5,1\n179870,413000,256000,101.5,-80.25,50.5,1\n" +
+                "180570,412000,257000,100.5,-79.25,50.5,1\n180571,413000,257000,101.5,-79.25,50.5,1\n");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OSTN02Record record = new OSTN02Record(new EastingNorthingCoordinates(412250, 256500), 100, file);
+
+                Assert.Equal(new[] { 412250 + 100.75, 256500 - 79.75, 100 - 50.5 }, new[] { record.Easting, record.Northing, record.Height });
+                                // Mono refuses a file to an exclusive opener while another handle holds it.
+                File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(file);
+            }
         }
     }
 }

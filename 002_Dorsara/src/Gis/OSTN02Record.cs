@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Dorsara.Gis.Ellipsoids;
 using System.IO;
 using Dorsara.Gis.Projections;
@@ -54,18 +55,26 @@ namespace Dorsara.Gis
             lines.Add(CalculateRecordNumber(index_x, index_y+1));
 
             int cnt = 0;
-            while (cnt < 4)
+            // The file is closed once the four corners are read, or on an error.
+            using (input)
             {
-                string next_line = input.ReadLine();
-
-                for (int i = 0; i < 4; i++)
+                while (cnt < 4)
                 {
-                    // Matching the record number followed by a comma keeps record 1798 from
-                    // matching a line for 17986. Reading stops once all four corners are found.
-                    if (next_line.StartsWith(lines[i].ToString().Trim() + ","))
+                    string next_line = input.ReadLine();
+                    if (next_line == null)
                     {
-                        line[i] = next_line;
-                        cnt++;
+                        throw new InvalidDataException(dataFileName + " holds no record for a corner of the grid cell around the point.");
+                    }
+
+                    for (int i = 0; i < 4; i++)
+                    {
+                        // Matching the record number followed by a comma keeps record 1798 from
+                        // matching a line for 17986. Reading stops once all four corners are found.
+                        if (next_line.StartsWith(lines[i].ToString().Trim() + ","))
+                        {
+                            line[i] = next_line;
+                            cnt++;
+                        }
                     }
                 }
             }
@@ -81,21 +90,21 @@ namespace Dorsara.Gis
             information4 = line[3].Split(",".ToCharArray());
 
             // Fields 3, 4 and 5 of each corner record feed the east shift, the north shift and the
-            // geoid height.
-            double t = System.Convert.ToDouble(information[3]);
-            double u = System.Convert.ToDouble(information2[3]);
-            double v = System.Convert.ToDouble(information3[3]);
-            double w = System.Convert.ToDouble(information4[3]);
+            // geoid height, written with a decimal point whatever the culture.
+            double t = System.Convert.ToDouble(information[3], CultureInfo.InvariantCulture);
+            double u = System.Convert.ToDouble(information2[3], CultureInfo.InvariantCulture);
+            double v = System.Convert.ToDouble(information3[3], CultureInfo.InvariantCulture);
+            double w = System.Convert.ToDouble(information4[3], CultureInfo.InvariantCulture);
 
-            double x1 = System.Convert.ToDouble(information[4]);
-            double y1 = System.Convert.ToDouble(information2[4]);
-            double z1 = System.Convert.ToDouble(information3[4]);
-            double q1 = System.Convert.ToDouble(information4[4]);
+            double x1 = System.Convert.ToDouble(information[4], CultureInfo.InvariantCulture);
+            double y1 = System.Convert.ToDouble(information2[4], CultureInfo.InvariantCulture);
+            double z1 = System.Convert.ToDouble(information3[4], CultureInfo.InvariantCulture);
+            double q1 = System.Convert.ToDouble(information4[4], CultureInfo.InvariantCulture);
 
-            double x2 = System.Convert.ToDouble(information[5]);
-            double y2 = System.Convert.ToDouble(information2[5]);
-            double z2 = System.Convert.ToDouble(information3[5]);
-            double q2 = System.Convert.ToDouble(information4[5]);
+            double x2 = System.Convert.ToDouble(information[5], CultureInfo.InvariantCulture);
+            double y2 = System.Convert.ToDouble(information2[5], CultureInfo.InvariantCulture);
+            double z2 = System.Convert.ToDouble(information3[5], CultureInfo.InvariantCulture);
+            double q2 = System.Convert.ToDouble(information4[5], CultureInfo.InvariantCulture);
 
             double dx = coordinates.Easting - x;
             double dy = coordinates.Northing - y;

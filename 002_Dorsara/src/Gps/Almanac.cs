@@ -43,13 +43,13 @@ namespace Dorsara.Gps
 		public short SatelliteId
 		{
 			get {return m_satelliteId;}
-			set {m_satelliteId = value;}
+			set {m_satelliteId = value; m_hashCode = -1;}
 		}
 
 		public short WeekNumber
 		{
 			get {return m_weekNumber;}
-			set {m_weekNumber = value;}
+			set {m_weekNumber = value; m_hashCode = -1;}
 		}
 
 		public short Health
@@ -195,9 +195,9 @@ namespace Dorsara.Gps
 			try	
 			{
 				doc.LoadXml(xml);
-				// Input whose first node is not the expected root is ignored silently and leaves
+				// Input whose root element is not the expected one is ignored silently and leaves
 				// every field unchanged.
-				if (doc.FirstChild.Name == XML_ROOT)
+				if (doc.DocumentElement.Name == XML_ROOT)
 				{
 					xPath = "//" + XML_ROOT + "/";
 

@@ -33,6 +33,7 @@ namespace Dorsara.Gps
             try
             {
                 mcAlmanacs.Add(almanac);
+                m_hashCode = -1;
             }
             catch (Exception ex)
             {
@@ -136,11 +137,11 @@ namespace Dorsara.Gps
             {
                 doc.LoadXml(xml);
 
-                // The first child must be the gpsalmanacs root. An XML declaration or comment
-                // placed before it means nothing is loaded.
-                if (doc.FirstChild.Name == XML_ROOT)
+                // The root element must be gpsalmanacs; an XML declaration or comment may come
+                // before it.
+                if (doc.DocumentElement.Name == XML_ROOT)
                 {
-                    foreach (XmlNode q in doc.FirstChild.ChildNodes)
+                    foreach (XmlNode q in doc.DocumentElement.ChildNodes)
                     {
                         try
                         {
@@ -152,6 +153,7 @@ namespace Dorsara.Gps
                                     Almanac l = new Almanac();
                                     l.XmlLoad(q.OuterXml);
                                     mcAlmanacs.Add(l);
+                                    m_hashCode = -1;
                                     break;
                             }
                         }
@@ -277,8 +279,7 @@ namespace Dorsara.Gps
         #region "Hash methods"
 
         /// <summary>
-        /// A value of -1 marks "not yet computed". The cache is never cleared, so Add or XmlLoad
-        /// after the first call leaves a stale hash.
+        /// A value of -1 marks "not yet computed"; Add and XmlLoad clear it.
         /// </summary>
         private int m_hashCode = -1;
 

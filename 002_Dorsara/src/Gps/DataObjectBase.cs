@@ -20,7 +20,10 @@ namespace Dorsara.Gps
             double result = 0;
             try
             {
-                result = Convert.ToDouble(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToDouble(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -38,7 +41,10 @@ namespace Dorsara.Gps
             short result = 0;
             try
             {
-                result = Convert.ToInt16(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToInt16(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -56,7 +62,10 @@ namespace Dorsara.Gps
             byte result = 0;
             try
             {
-                result = Convert.ToByte(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToByte(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -71,7 +80,10 @@ namespace Dorsara.Gps
             int result = 0;
             try
             {
-                result = Convert.ToInt32(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToInt32(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -86,7 +98,10 @@ namespace Dorsara.Gps
             float result = 0;
             try
             {
-                result = Convert.ToSingle(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -104,7 +119,10 @@ namespace Dorsara.Gps
             bool result = false;
             try
             {
-                result = Convert.ToBoolean(ReadXMLNodeAsString(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
+                // A missing or empty node keeps the default.
+                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+                if (strValue.Length > 0)
+                    result = Convert.ToBoolean(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {

@@ -1043,9 +1043,9 @@ namespace Dorsara.Gps {
         }
 
         internal float FeetToMeters(float Feet, float Inches) {
-            // Uses 0.305 m per foot and 0.0254 m per inch. E.g. 10 ft 6 in gives 3.05 + 0.1524 =
-            // 3.2024 m.
-            return (0.305f * Feet) + (0.0254f * Inches);
+            // Uses 0.3048 m per foot and 0.0254 m per inch. E.g. 10 ft 6 in gives 3.048 + 0.1524 =
+            // 3.2004 m.
+            return (0.3048f * Feet) + (0.0254f * Inches);
         }
 
         #endregion

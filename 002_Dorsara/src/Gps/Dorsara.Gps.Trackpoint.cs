@@ -46,13 +46,13 @@ namespace Dorsara.Gps
 		public double Latitude
 		{
 			get {return m_latitude;}
-			set {m_latitude = value;}
+			set {m_latitude = value; m_hashCode = -1;}
 		}
 
 		public double Longitude
 		{
 			get {return m_longitude;}
-			set {m_longitude = value;}
+			set {m_longitude = value; m_hashCode = -1;}
 		}
 
 		public double X
@@ -180,9 +180,9 @@ namespace Dorsara.Gps
 				this.AddXMLNode(root, XML_ALTITUDE, this.Altitude.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
 				this.AddXMLNode(root, XML_DEPTH, this.Depth.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
 				this.AddXMLNode(root, XML_TEMPERATURE, this.Temperature.ToString("R", System.Globalization.CultureInfo.InvariantCulture), false);
-				// "U" writes universal time using the current culture's pattern, so the text can
-				// only be read back reliably on a machine with the same culture.
-				this.AddXMLNode(root, XML_DATETIME_OF_FIX, this.FixDateTime.ToString("U"), false);
+				// "U" writes universal time in the invariant culture's pattern, so the text reads
+				// back the same on any machine.
+				this.AddXMLNode(root, XML_DATETIME_OF_FIX, this.FixDateTime.ToString("U", System.Globalization.CultureInfo.InvariantCulture), false);
 
 			}
 			catch (System.NullReferenceException fnx)
@@ -204,9 +204,9 @@ namespace Dorsara.Gps
 			try	
 			{
 				doc.LoadXml(xml);
-				// Input whose first node is not the expected root is ignored silently and leaves
+				// Input whose root element is not the expected one is ignored silently and leaves
 				// every field unchanged.
-				if (doc.FirstChild.Name == XML_ROOT)
+				if (doc.DocumentElement.Name == XML_ROOT)
 				{
 					xPath = "//" + XML_ROOT + "/";
 					
@@ -217,10 +217,9 @@ namespace Dorsara.Gps
 					this.Altitude = this.ReadXMLNodeAsSingle(doc, xPath + XML_ALTITUDE);
 					this.Depth = this.ReadXMLNodeAsSingle(doc, xPath + XML_DEPTH);
 					this.Temperature = this.ReadXMLNodeAsSingle(doc, xPath + XML_TEMPERATURE);
-					// Parsed with the current culture to match the writer; the result is then
-					// converted to local time, so a round trip shifts the value by the local
-					// offset from UTC.
-					this.FixDateTime = DateTime.Parse(this.ReadXMLNodeAsString(doc, xPath + XML_DATETIME_OF_FIX), System.Globalization.CultureInfo.CurrentCulture);
+					// Parsed with the invariant culture to match the writer; the universal time
+					// read is then converted back to local time.
+					this.FixDateTime = DateTime.Parse(this.ReadXMLNodeAsString(doc, xPath + XML_DATETIME_OF_FIX), System.Globalization.CultureInfo.InvariantCulture);
 					this.FixDateTime = this.FixDateTime.ToLocalTime();
 				}
 			}
@@ -296,9 +295,8 @@ namespace Dorsara.Gps
 
 		public override int GetHashCode()
 		{
-			// The hash is computed once and cached, so changing Latitude or Longitude afterwards
-			// leaves a stale value; a point must not be moved while it is a key in a hash-based
-			// collection. A computed hash of zero or below is recomputed on every call.
+			// The hash is computed once and cached until Latitude or Longitude is set. A computed
+			// hash of zero or below is recomputed on every call.
 			if (m_hashCode <= 0)
 				m_hashCode = this.Latitude.GetHashCode() ^ this.Longitude.GetHashCode();
 

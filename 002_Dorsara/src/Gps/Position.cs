@@ -36,6 +36,7 @@ namespace Dorsara.Gps
             set
             {
                 m_latitude = value;
+                m_hashCode = -1;
             }
         }
 
@@ -54,6 +55,7 @@ namespace Dorsara.Gps
             set
             {
                 m_longitude = value;
+                m_hashCode = -1;
             }
         }
 
@@ -103,8 +105,7 @@ namespace Dorsara.Gps
         {
             try
             {
-                // A null argument throws NullReferenceException here instead of returning false.
-                if (obj.GetType() != this.GetType())
+                if (obj == null || obj.GetType() != this.GetType())
                 {
                     return false;
                 }
@@ -142,8 +143,7 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash is cached on first use, but the setters do not clear it, so changing a
-                // coordinate afterwards leaves a stale hash while Equals uses the new values.
+                // The hash is cached on first use; the setters clear it.
                 m_hashCode = Latitude.GetHashCode() ^ Longitude.GetHashCode();
             }
             return m_hashCode;

@@ -65,6 +65,7 @@ namespace Dorsara.Gps
             set
             {
                 m_productDescription = value;
+                m_hashCode = -1;
             }
         }
 
@@ -121,6 +122,7 @@ namespace Dorsara.Gps
             set
             {
                 m_productName = value;
+                m_hashCode = -1;
             }
         }
 
@@ -169,8 +171,7 @@ namespace Dorsara.Gps
         {
             try
             {
-                // A null argument throws NullReferenceException here instead of returning false.
-                if (obj.GetType() != this.GetType())
+                if (obj == null || obj.GetType() != this.GetType())
                 {
                     return false;
                 }
@@ -230,9 +231,9 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // Description and name start as null, so the hash throws NullReferenceException
-                // until both are set. The setters do not refresh the cached value.
-                m_hashCode = this.ProductDescription.GetHashCode() ^ this.ProductName.GetHashCode();
+                // Description and name start as null, which hashes as an empty string. Their
+                // setters clear the cached value.
+                m_hashCode = (this.ProductDescription ?? "").GetHashCode() ^ (this.ProductName ?? "").GetHashCode();
             }
             return m_hashCode;
         }

@@ -37,6 +37,7 @@ namespace Dorsara.Gps
             set
             {
                 m_number = value;
+                m_hashCode = -1;
             }
         }
 
@@ -55,6 +56,7 @@ namespace Dorsara.Gps
             set
             {
                 m_identifier = value;
+                m_hashCode = -1;
             }
         }
 
@@ -176,10 +178,9 @@ namespace Dorsara.Gps
             try
             {
                 objDoc.LoadXml(xml);
-                // Only a document whose first node is the route root is read. Anything else,
-                // including one that begins with an XML declaration, loads nothing and does not
-                // throw.
-                if (objDoc.FirstChild.Name == XML_ROOT)
+                // Only a document whose root element is the route root is read. Anything else
+                // loads nothing and does not throw.
+                if (objDoc.DocumentElement.Name == XML_ROOT)
                 {
                     sXML = "//" + XML_ROOT + "/";
                     Number = ReadXMLNodeAsShort(objDoc, sXML + XML_NUMBER);
@@ -231,15 +232,14 @@ namespace Dorsara.Gps
 
             try
             {
-                if (obj.GetType() != this.GetType())
+                if (obj == null || obj.GetType() != this.GetType())
                 {
                     return false;
                 }
 
                 Route curRoute = (Route)obj;
 
-                // Comment does not take part in equality, though the hash uses it, so two equal
-                // routes with different comments give different hashes.
+                // Comment does not take part in equality, nor in the hash.
                 if (curRoute.Identifier.ToString(CultureInfo.InvariantCulture) != this.Identifier.ToString(CultureInfo.InvariantCulture))
                 {
                     return false;
@@ -249,8 +249,6 @@ namespace Dorsara.Gps
                     return false;
                 }
 
-                // A null argument throws NullReferenceException at the type check above instead of
-                // returning false.
                 if (!this.Waypoints.Equals(curRoute.Waypoints, true))
                 {
                     return false;
@@ -276,9 +274,9 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash uses Identifier and Comment, which start as empty strings, so a null
-                // assigned to either makes this throw.
-                m_hashCode = this.Identifier.GetHashCode() ^ this.Comment.GetHashCode();
+                // The hash uses Identifier and Number, which Equals compares; Identifier starts as
+                // an empty string, so a null assigned to it makes this throw.
+                m_hashCode = this.Identifier.GetHashCode() ^ this.Number.GetHashCode();
             }
             return m_hashCode;
         }

@@ -41,6 +41,7 @@ namespace Dorsara.Gps
             try
             {
                 mcRoutes.Add(route);
+                m_hashCode = -1;
             }
             catch (Exception ex)
             {
@@ -168,11 +169,11 @@ namespace Dorsara.Gps
             try
             {
                 objDoc.LoadXml(xml);
-                // Only children of the first node are read, so a leading XML declaration makes the
-                // load return with nothing added.
-                if (objDoc.FirstChild.Name == XML_ROOT)
+                // Only children of the root element are read; a leading XML declaration or
+                // comment is passed over.
+                if (objDoc.DocumentElement.Name == XML_ROOT)
                 {
-                    foreach (XmlNode objXmlThisNode in objDoc.FirstChild.ChildNodes)
+                    foreach (XmlNode objXmlThisNode in objDoc.DocumentElement.ChildNodes)
                     {
                         try
                         {
@@ -186,6 +187,7 @@ namespace Dorsara.Gps
                                         // Routes are appended to what the collection already
                                         // holds, so loading twice duplicates them.
                                         mcRoutes.Add(objRoute);
+                                        m_hashCode = -1;
                                         break;
                                     }
                             }
@@ -368,7 +370,7 @@ namespace Dorsara.Gps
         }
         /// <summary>
         /// Routes are compared pairwise in order, so the same routes in a different order are not
-        /// equal. A null argument throws NullReferenceException.
+        /// equal. A null argument gives false.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -376,7 +378,7 @@ namespace Dorsara.Gps
             try
             {
                 RouteCollection curRoutes = null;
-                if (obj.GetType() != this.GetType())
+                if (obj == null || obj.GetType() != this.GetType())
                 {
                     return false;
                 }
@@ -422,8 +424,8 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash comes from the full XML and is cached, so routes added after the first
-                // call do not change it. A cached value of -1 or 0 means not yet computed.
+                // The hash comes from the full XML and is cached until routes are added. A cached
+                // value of -1 or 0 means not yet computed.
                 m_hashCode = this.ToXml().GetHashCode();
             }
             return m_hashCode;

@@ -53,6 +53,7 @@ namespace Dorsara.Gps
             set
             {
                 m_colour = value;
+                m_hashCode = -1;
             }
         }
 
@@ -89,6 +90,7 @@ namespace Dorsara.Gps
             set
             {
                 m_identifier = value;
+                m_hashCode = -1;
             }
         }
 
@@ -170,10 +172,9 @@ namespace Dorsara.Gps
             try
             {
                 nDocument.LoadXml(xml);
-                // Input whose first node is not gpstracklog is ignored and leaves this object
-                // unchanged. A leading XML declaration is the first node, so that input is ignored
-                // too.
-                if (nDocument.FirstChild.Name == Tracklog.XML_ROOT)
+                // Input whose root element is not gpstracklog is ignored and leaves this object
+                // unchanged.
+                if (nDocument.DocumentElement.Name == Tracklog.XML_ROOT)
                 {
                     strPrefix = "//" + Tracklog.XML_ROOT + "/";
                     Colour = ReadXMLNodeAsShort(nDocument, strPrefix + XML_COLOUR);
@@ -247,8 +248,7 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash is computed once and then cached. If Identifier or Colour changes
-                // afterwards, the cached hash no longer matches Equals.
+                // The hash is computed once and then cached until Identifier or Colour is set.
                 m_hashCode = Identifier.GetHashCode() ^ Colour.GetHashCode();
             }
 

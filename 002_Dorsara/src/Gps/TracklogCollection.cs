@@ -52,6 +52,7 @@ namespace Dorsara.Gps
             try
             {
                 mcTrackLogs.Add(trackLog);
+                m_hashCode = -1;
             }
             catch (Exception exErr)
             {
@@ -150,10 +151,10 @@ namespace Dorsara.Gps
             {
                 nDocument.LoadXml(xml);
                 // Only root elements named gpstracklogs are read, and any other child elements are
-                // skipped. A declaration or comment placed first makes the whole input be ignored.
-                if (nDocument.FirstChild.Name == XML_ROOT)
+                // skipped. A declaration or comment may come before the root.
+                if (nDocument.DocumentElement.Name == XML_ROOT)
                 {
-                    foreach (XmlNode xNode in nDocument.FirstChild.ChildNodes)
+                    foreach (XmlNode xNode in nDocument.DocumentElement.ChildNodes)
                     {
                         try
                         {
@@ -164,6 +165,7 @@ namespace Dorsara.Gps
                                     Tracklog nTracklog = new Tracklog();
                                     nTracklog.XmlLoad(xNode.OuterXml);
                                     mcTrackLogs.Add(nTracklog);
+                                    m_hashCode = -1;
                                     break;
                             }
                         }
@@ -290,9 +292,7 @@ namespace Dorsara.Gps
             {
                 csCollection2 = null;
 
-                // A null argument raises NullReferenceException, and the catch below rethrows it.
-                // Equals(null) therefore throws here, unlike Tracklog.Equals.
-                if (obj.GetType() != GetType())
+                if (obj == null || obj.GetType() != GetType())
                     return false;
 
                 csCollection2 = (TracklogCollection)obj;
@@ -326,8 +326,7 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash is taken from the full serialised XML and cached. Logs added afterwards
-                // do not change it, even though they change Equals.
+                // The hash is taken from the full serialised XML and cached until logs are added.
                 m_hashCode = ToXml().GetHashCode();
             }
 

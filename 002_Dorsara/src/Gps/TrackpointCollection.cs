@@ -57,6 +57,7 @@ namespace Dorsara.Gps
             try
             {
                 mcTrackpoints.Add(trackPoint);
+                m_hashCode = -1;
             }
             catch (Exception exErr)
             {
@@ -149,10 +150,10 @@ namespace Dorsara.Gps
             {
                 nDocument.LoadXml(xml);
                 // Only a root named gpstrackpoints is read, and other child elements are skipped.
-                // If the first node is a declaration or comment, nothing loads.
-                if (nDocument.FirstChild.Name == XML_ROOT)
+                // A declaration or comment may come before the root.
+                if (nDocument.DocumentElement.Name == XML_ROOT)
                 {
-                    foreach (XmlNode xNode in nDocument.FirstChild.ChildNodes)
+                    foreach (XmlNode xNode in nDocument.DocumentElement.ChildNodes)
                     {
                         try
                         {
@@ -163,6 +164,7 @@ namespace Dorsara.Gps
                                     Trackpoint nTrackpoint = new Trackpoint();
                                     nTrackpoint.XmlLoad(xNode.OuterXml);
                                     mcTrackpoints.Add(nTrackpoint);
+                                    m_hashCode = -1;
                                     // Points are added after any existing ones, so loading twice
                                     // doubles the list.
                                     break;
@@ -224,8 +226,7 @@ namespace Dorsara.Gps
             {
                 csCollection2 = null;
 
-                // A null argument throws NullReferenceException, which is rethrown below.
-                if (obj.GetType() != GetType())
+                if (obj == null || obj.GetType() != GetType())
                     return false;
 
                 csCollection2 = (TrackpointCollection)obj;
@@ -258,8 +259,7 @@ namespace Dorsara.Gps
         {
             if (m_hashCode <= 0)
             {
-                // The hash is taken from the full serialised XML and cached. Later Add calls leave
-                // it unchanged.
+                // The hash is taken from the full serialised XML and cached until points are added.
                 m_hashCode = ToXml().GetHashCode();
             }
             return m_hashCode;

@@ -68,7 +68,7 @@ namespace Dorsara.Gps
 		public double Latitude
 		{
 			get {return m_latitude;}
-			set {m_latitude = value;}
+			set {m_latitude = value; m_hashCode = -1;}
 		}
 
 		/// <summary>
@@ -77,7 +77,7 @@ namespace Dorsara.Gps
 		public double Longitude
 		{
 			get {return m_longitude;}
-			set {m_longitude = value;}
+			set {m_longitude = value; m_hashCode = -1;}
 		}
 
 		/// <summary>
@@ -412,9 +412,9 @@ namespace Dorsara.Gps
 			try	
 			{
 				doc.LoadXml(xml);
-				// Input whose first node is not the expected root is ignored silently and leaves
+				// Input whose root element is not the expected one is ignored silently and leaves
 				// every field unchanged; a missing element reads as 0 or "".
-				if (doc.FirstChild.Name == XML_ROOT)
+				if (doc.DocumentElement.Name == XML_ROOT)
 				{
 					xPath = "//" + XML_ROOT + "/";
 
@@ -536,9 +536,8 @@ namespace Dorsara.Gps
 
 		public override int GetHashCode()
 		{
-			// The hash is computed once and cached, so a waypoint must not be moved while it is a
-			// key in a hash-based collection. A computed hash of zero or below is recomputed on
-			// every call.
+			// The hash is computed once and cached until Latitude or Longitude is set. A computed
+			// hash of zero or below is recomputed on every call.
 			if (m_hashCode <= 0)
 				m_hashCode = this.Latitude.GetHashCode() ^ this.Longitude.GetHashCode();
 

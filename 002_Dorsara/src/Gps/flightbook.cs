@@ -63,7 +63,7 @@ namespace Dorsara.Gps
     /// </summary>
     public int TakeoffTime {
       get { return m_takeoffTime; }
-      set { m_takeoffTime = value; }
+      set { m_takeoffTime = value; m_hashCode = -1; }
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ namespace Dorsara.Gps
     /// </summary>
     public int LandingTime {
       get { return m_landingTime; }
-      set { m_landingTime = value; }
+      set { m_landingTime = value; m_hashCode = -1; }
     }
 
     /// <summary>
@@ -250,10 +250,9 @@ namespace Dorsara.Gps
       cXML.XmlResolver = null;
       try {
         cXML.LoadXml(xml);
-        // If the first node is not the expected root, nothing is read and every property keeps its
-        // earlier value. The first node is also compared by name, so a leading XML declaration or
-        // comment makes the whole load silently do nothing.
-        if (cXML.FirstChild.Name == XML_ROOT) {
+        // If the root element is not the expected root, nothing is read and every property keeps
+        // its earlier value. A leading XML declaration or comment is passed over.
+        if (cXML.DocumentElement.Name == XML_ROOT) {
           // The "//" prefix makes each XPath match the element wherever the root sits, including
           // inside a collection fragment.
           sPath = "//" + XML_ROOT + "/";
@@ -290,7 +289,7 @@ namespace Dorsara.Gps
       try {
         // The exact type is compared, so a subclass instance never equals a FlightBook with the
         // same data.
-        if (obj.GetType() != this.GetType()) {
+        if (obj == null || obj.GetType() != this.GetType()) {
           return false;
         } else {
           FlightBook myfb = (FlightBook)obj;
@@ -341,9 +340,8 @@ namespace Dorsara.Gps
     /// The hash uses only the two times, so entries that are equal always share a hash.
     /// </summary>
     public override int GetHashCode() {
-      // The value is computed on first use and then kept. Changing a property afterwards does not
-      // update it, so do not change an entry while it is a key in a hashed collection. A result of
-      // zero or below is computed again on every call.
+      // The value is computed on first use and kept until either time is set. A result of zero
+      // or below is computed again on every call.
       if (m_hashCode <= 0) {
         // For example, a takeoff of 5 and a landing of 5 give 0, which is never cached.
         m_hashCode = this.TakeoffTime.GetHashCode()

@@ -34,6 +34,7 @@ namespace Dorsara.Gps
     public void Add(FlightBook flightBook) {
       try {
         mcFlightBooks.Add(flightBook);
+        m_hashCode = -1;
       } catch (Exception e) {
         // Failures while adding are rethrown as the library's InvalidDataException, with the
         // original exception kept as the inner one.
@@ -137,10 +138,10 @@ namespace Dorsara.Gps
         cXML.LoadXml(xml);
         // If the root name does not match, the call returns without adding anything and without an
         // error.
-        if (cXML.FirstChild.Name == XML_ROOT) {
+        if (cXML.DocumentElement.Name == XML_ROOT) {
           // Loaded entries are appended to the existing contents and do not replace them. Calling
           // this twice duplicates the entries.
-          foreach (XmlNode cXMLNode in cXML.FirstChild.ChildNodes) {
+          foreach (XmlNode cXMLNode in cXML.DocumentElement.ChildNodes) {
             try {
               // Child elements with any other name are skipped silently.
               switch (cXMLNode.Name) {
@@ -148,6 +149,7 @@ namespace Dorsara.Gps
                   FlightBook myfb = new FlightBook();
                   myfb.XmlLoad(cXMLNode.OuterXml);
                   mcFlightBooks.Add(myfb);
+                  m_hashCode = -1;
                   break;
               }
             } catch (NullReferenceException) {
@@ -227,7 +229,7 @@ namespace Dorsara.Gps
         FlightBookCollection myfbc = null;
 
         // The exact type is compared, so a subclass instance never equals this collection.
-        if (obj.GetType() != this.GetType()) {
+        if (obj == null || obj.GetType() != this.GetType()) {
           return false;
         } else {
           myfbc = (FlightBookCollection)obj;
@@ -251,7 +253,7 @@ namespace Dorsara.Gps
     public override int GetHashCode() {
       if (m_hashCode <= 0) {
         // Builds the full XML on first use, which costs time in proportion to the size of the
-        // collection. Entries added after that do not change the cached value.
+        // collection. Adding entries clears the cached value.
         m_hashCode = this.ToXml().GetHashCode();
       }
       return m_hashCode;

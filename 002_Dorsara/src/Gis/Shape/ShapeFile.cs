@@ -318,7 +318,8 @@ namespace Dorsara.Gis.Shape
                         objCn.Open();
 
                     // Create a new Database file
-                    new OdbcCommand(strQuery, objCn).ExecuteNonQuery();
+                    using (var objCreate = new OdbcCommand(strQuery, objCn))
+                        objCreate.ExecuteNonQuery();
 
                     // Rows are inserted in append order, so row n matches record n of the geometry
                     // file.
@@ -365,6 +366,7 @@ namespace Dorsara.Gis.Shape
                         objCmd.CommandText = strQuery;
                         objCmd.Connection = objCn;
                         objCmd.ExecuteNonQuery();
+                        objCmd.Dispose();
                     }
                     objCn.Close();
                 }

@@ -207,7 +207,8 @@ namespace Dorsara.Gps.Garmin
 			// collapse to one byte below.
 			int i = 0;
 			bool bDLEFound = false;
-			byte[] mbReceive = null;
+			// Starts with the PID slot, so a packet with no data bytes still gets one.
+			byte[] mbReceive = new byte[1];
 
 			byte[] tempPacket = null;
 
@@ -267,8 +268,6 @@ namespace Dorsara.Gps.Garmin
 						mbReceive = (byte[]) ReDimPreserve(mbReceive,i + 2);
 						mbReceive[i + 1] = tempPacket[i + 3];
 					}
-					// Fails on a null mbReceive when the packet has no data bytes, because the
-					// loop above never ran.
 					mbReceive[0] = tempPacket[1];
 
 					//Verify checksum.
@@ -466,7 +465,6 @@ namespace Dorsara.Gps.Garmin
 					}//End of If PacketData Received.
 
 					//Check for time out condition. 
-					//Must adjust for midnight. Very seldom.
 					if(Timer() > sngTimer + miPortTimeout)
 					{
 						bTimeOut = true;
@@ -626,9 +624,8 @@ namespace Dorsara.Gps.Garmin
 				{
 					// One extra slot at index 0 for the PID byte, so data shifts up by one.
 					bData = (byte[]) ReDimPreserve(bData,PData.ByteData.GetUpperBound(0) + 2);
-					// Stops at i > 0, so the last data byte of ByteData is never copied and index
-					// ByteData.Length stays 0.
-					for(int i =PData.ByteData.GetUpperBound(0); i> 0;--i)
+					// Runs from ByteData.Length down to 1, so every data byte is copied.
+					for(int i =PData.ByteData.GetUpperBound(0) + 1; i> 0;--i)
 					{
 						bData[i]=PData.ByteData[i - 1];
 					}//End of For Each.
@@ -940,13 +937,13 @@ namespace Dorsara.Gps.Garmin
 		}//End of Function ByteToAsc.
 
 		/// <summary>
-		/// Returns the seconds elapsed since midnight.
+		/// Returns the seconds elapsed since 0001-01-01, so a wait that crosses midnight does not wrap.
 		/// </summary>
 		/// <returns></returns>
 		private static Double Timer()
 		{
-			// Ticks mod one day's ticks, divided by ticks per second; e.g. 06:00 gives 21600.0.
-			return ( DateTime.Now.Ticks % 864000000000.0/10000000.0);
+			// Ticks divided by ticks per second.
+			return ( DateTime.Now.Ticks/10000000.0);
 		}//End of Function Timer.
 		#endregion
 
@@ -1003,6 +1000,7 @@ namespace Dorsara.Gps.Garmin
 			try
 			{
 				m_CommPort.Port = (short) PortNumber;
+				m_CommPort.BaudRate = Speed;
 				m_CommPort.Open();
 				// TransmitData refuses to send until this is set; the flag is never cleared on
 				// close.

@@ -368,7 +368,8 @@ namespace Dorsara.Gps.Garmin
 			int noofBytes = m_commPort.BytesToRead;
 			byte[] data = new byte[noofBytes];
 
-			m_commPort.Read(data,0,noofBytes);
+			// Read can return fewer bytes than asked for; only those go into the buffer.
+			Array.Resize(ref data, m_commPort.Read(data,0,noofBytes));
 
 			if (data.Length >0)
 			{

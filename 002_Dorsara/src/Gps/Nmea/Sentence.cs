@@ -291,6 +291,12 @@ namespace Dorsara.Gps.Nmea
 			dblTemp = Position % 1;
 			intTemp = (int)(Position - dblTemp);
 			dblMinutes = dblTemp * 60;
+			// Minutes that round to 60.000 carry into the degrees.
+			if (Math.Round(dblMinutes, 3) >= 60)
+			{
+				intTemp++;
+				dblMinutes = 0;
+			}
 
 			ret.Append(intTemp.ToString("00"));
 			ret.Append(dblMinutes.ToString("00.000"));
@@ -313,6 +319,12 @@ namespace Dorsara.Gps.Nmea
 			dblTemp = Position % 1;
 			intTemp = (int)(Position - dblTemp);
 			dblMinutes = dblTemp * 60;
+			// Minutes that round to 60.000 carry into the degrees.
+			if (Math.Round(dblMinutes, 3) >= 60)
+			{
+				intTemp++;
+				dblMinutes = 0;
+			}
 
 			ret.Append(intTemp.ToString("000"));
 			ret.Append(dblMinutes.ToString("00.000"));
@@ -551,9 +563,8 @@ namespace Dorsara.Gps.Nmea
 						}
 
 						this.m_lngChecksum = CalculateChecksum(Sentence);
-						// This relies on Populate having stored m_strSentence before this call.
-						// The value is written with format "X", so no leading zero is added.
-						this.m_strSentence += this.m_lngChecksum.ToString("X", CultureInfo.InvariantCulture);
+						// The sentence, now ending in '*', gets the checksum as two hex digits.
+						this.m_strSentence = Sentence + this.m_lngChecksum.ToString("X2", CultureInfo.InvariantCulture);
 						retVal = true;
 					}
 					else
@@ -1984,7 +1995,7 @@ namespace Dorsara.Gps.Nmea
 					case "VD":
 						retVal = "Velocity Sensor, Doppler, other/general";
 						break;
-					case "DM":
+					case "VM":
 						retVal = "Velocity Sensor, Speed Log, Water, Magnetic";
 						break;
 					case "VW":
@@ -2095,7 +2106,7 @@ namespace Dorsara.Gps.Nmea
 						retVal = "Decca Position";
 						break;
 					case "DPT":
-						retVal = "Heading - Deviation & Variation";
+						retVal = "Depth of Water";
 						break;
 					case "FSI":
 						retVal = "Frequency Set Information";
@@ -2218,7 +2229,7 @@ namespace Dorsara.Gps.Nmea
 						retVal = "Waypoint Location";
 						break;
 					case "XDR":
-						retVal = "Cross Track Error - Dead Reckoning";
+						retVal = "Transducer Measurements";
 						break;
 					case "XTE":
 						retVal = "Cross-Track Error, Measured";
