@@ -43,10 +43,11 @@ namespace Dorsara.Buffers
 			string result = null;
 
 			// Returns null when the buffer is empty, so null is also what comes back when a null
-			// string was stored.
-			if (Count > 0)
+			// string was stored. The count is checked under the lock, so two readers never take
+			// the same last string.
+			lock (m_Buffer.SyncRoot)
 			{
-				lock (m_Buffer.SyncRoot)
+				if (Count > 0)
 				{
 					result = m_Buffer[0];
 					m_Buffer.RemoveAt(0);
@@ -65,14 +66,14 @@ namespace Dorsara.Buffers
 			// the timeout passes.
 			while (!timedOut)
 			{
-				if (Count > 0)
+				lock (m_Buffer.SyncRoot)
 				{
-					lock (m_Buffer.SyncRoot)
+					if (Count > 0)
 					{
 						result = m_Buffer[0];
 						m_Buffer.RemoveAt(0);
+						break;
 					}
-					break;
 				}
 
 				if (Timer() > start + Seconds)
@@ -105,9 +106,8 @@ namespace Dorsara.Buffers
 
 		private static double Timer()
 		{
-			// Returns seconds since midnight. Near midnight it wraps to zero, so a wait that
-			// crosses midnight can last longer than Seconds.
-			return DateTime.Now.Ticks % 864000000000L / 1e+07;
+			// Returns seconds since 0001-01-01, so a wait that crosses midnight does not wrap.
+			return DateTime.Now.Ticks / 1e+07;
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace Dorsara.Gps
             try
             {
                 mcLaps.Add(lap);
+                m_hashCode = -1;
             }
             catch(Exception e)
             {
@@ -109,9 +110,9 @@ namespace Dorsara.Gps
                 objXmlDoc.LoadXml(xml);
 
                 // Check root
-                if( objXmlDoc.FirstChild.Name == XML_ROOT ){
+                if( objXmlDoc.DocumentElement.Name == XML_ROOT ){
                     // Run through first child's laps
-                    foreach( System.Xml.XmlNode N in objXmlDoc.FirstChild.ChildNodes ) {
+                    foreach( System.Xml.XmlNode N in objXmlDoc.DocumentElement.ChildNodes ) {
                         // Check childnode, if lap load and add
                         try {
                             switch( N.Name ) {
@@ -126,6 +127,7 @@ namespace Dorsara.Gps
                                     objLap.XmlLoad(N.OuterXml);
 
                                     this.mcLaps.Add(objLap);
+                                    m_hashCode = -1;
                                     break;
                                 }
 
@@ -262,8 +264,7 @@ namespace Dorsara.Gps
         public override int GetHashCode()
         {
             // The hash comes from the XML text and is stored on the first call, while the stored
-            // value is zero or negative. Later calls return the stored value even if laps have
-            // been added since.
+            // value is zero or negative. Adding laps clears the stored value.
             if( m_hashCode <= 0) {
                 m_hashCode = this.ToXml().GetHashCode();
             }

@@ -129,7 +129,7 @@ namespace Dorsara.Gps
         /// <param name="p_strFilter">A pipe delimited list of sentences to record.</param>
         private void WriteToCaptureFile(Nmea.Sentence p_objSentence, string p_strFilter)
         {
-            System.IO.StreamWriter objFile;
+            System.IO.StreamWriter objFile = null;
             string strMessage = "";
 
             try
@@ -155,12 +155,19 @@ namespace Dorsara.Gps
                         strMessage = p_objSentence.ToString();
                         objFile.Write(strMessage);
                     }
-                    objFile.Close();
                 }
             }
             catch (Exception ex)
             {
                 throw new CaptureFileException(ex.Message, ex);
+            }
+            finally
+            {
+                // Closed whether or not the write worked.
+                if (objFile != null)
+                {
+                    objFile.Close();
+                }
             }
 
         }
@@ -430,8 +437,6 @@ namespace Dorsara.Gps
 				throw new System.ArgumentOutOfRangeException(ERR_PORT_RANGE);
 			}
 
-			m_port = port;
-
             switch (speed) 
             {
 				case (int)BaudRate.BAUD_1200:
@@ -447,6 +452,9 @@ namespace Dorsara.Gps
                     throw new System.ArgumentOutOfRangeException(ERR_BAUD_RANGE);
 
             }
+
+			// The port is kept only once the speed is accepted.
+			m_port = port;
 
 		} // OpenPort
 
@@ -528,7 +536,8 @@ namespace Dorsara.Gps
 			bool blnEnd = false;
 			int intCounter = 0;
 			
-			// Every transfer refuses to start while m_transferActive is set.
+			// Every transfer refuses to start while m_transferActive is set, from PortOpen to
+			// PortClose.
 			if (m_transferActive) 
 			{
 				throw new DataTransferException(ERR_MSG_3011);
@@ -605,6 +614,7 @@ namespace Dorsara.Gps
 					if (objWaypoint != null)
 					{
 						objColl.Add(objWaypoint);
+						objWaypoint = null;
 					}
 			
 					// Fire Progress Event.
@@ -742,6 +752,7 @@ namespace Dorsara.Gps
 					if (objAlmanac != null) 
 					{
 						objColl.Add(objAlmanac);
+						objAlmanac = null;
 					}
 			
 					// Fire Progress Event.
@@ -877,6 +888,7 @@ namespace Dorsara.Gps
 					if (objTrackpoint != null)
 					{
 						objTrkColl.Add(objTrackpoint);
+						objTrackpoint = null;
 					}
 			
 					// Fire Progress Event.
@@ -976,7 +988,7 @@ namespace Dorsara.Gps
 							Nmea.SentencePmgnRte objRTESentence = new Nmea.SentencePmgnRte(objRxSentence.ToString());
 							// The array grows by one slot for each route sentence received.
 							objRoutePoints = ReDimPreservePMGNRTE(objRoutePoints, objRoutePoints.Length + 1);
-							objRoutePoints[intCounter] = objRTESentence;
+							objRoutePoints[objRoutePoints.Length - 1] = objRTESentence;
 							intTotalMessages = objRTESentence.NumberOfMessages;
 							intMessageNumber = objRTESentence.MessageNumber;
 							break;
@@ -1017,7 +1029,9 @@ namespace Dorsara.Gps
 					//Fix the name and icons names in the "objRoutePoints" object.
 					strRouteIdentifier = Dorsara.Gps.Nmea.SentencePmgnRte.FixRouteNameAndIcons(ref objRoutePoints);
 			
-					//Get the waypoints (with using a 50% deminisher and offset.
+					//Get the waypoints (with using a 50% deminisher and offset. The route transfer
+					//is over, so its port is closed and GetWaypoints starts a transfer of its own.
+					PortClose();
 					WaypointCollection objWptColl = GetWaypoints(2, (int)lngPercentBase);
 			
 					//Create new objRoute objects using Waypoint objects in the collection.
@@ -1463,8 +1477,9 @@ namespace Dorsara.Gps
 					objWplSentence.Comment = CharacterSetTrim(objWpt.Comment);
 					if (objWpt.Icon.Length > 0) 
 					{
-						// Only the first character of the icon is sent.
-						objWplSentence.Icon = objWpt.Icon.Substring(0, 1);
+						// Only the first character of the icon is sent, or the first two on symbol
+						// set 4, whose codes run on from "z" to "aa" .. "ap".
+						objWplSentence.Icon = objWpt.Icon.Substring(0, Math.Min(objWpt.Icon.Length, m_prodInfo.SymbolSet == 4 ? 2 : 1));
 					}
 					else
 					{
@@ -1749,11 +1764,10 @@ namespace Dorsara.Gps
 					objSentence.Longitude = objTrk.Longitude;
 					objSentence.Altitude = objTrk.Altitude;
 					objSentence.AltitudeUnits = "M";			// Altitude is always in metres.
-					// The time field comes from FixDateTime converted to UTC. The date field is
-					// taken from FixDateTime as it stands.
+					// The time and date fields both come from FixDateTime converted to UTC.
 					objSentence.UtcTime = objTrk.FixDateTime.ToUniversalTime();
 					objSentence.Name = CharacterSetTrim(objTrk.Name);
-					objSentence.UtcDate = objTrk.FixDateTime;
+					objSentence.UtcDate = objTrk.FixDateTime.ToUniversalTime();
 					// Make sure the sentence is intact and is valid. 
 					// All fields will be verified.
 					Nmea.SentencePmgnTrk objTestSentence = new Nmea.SentencePmgnTrk(objSentence.ToString());
@@ -1973,6 +1987,8 @@ namespace Dorsara.Gps
 		/// </summary>
 		private void PortClose()
 		{
+			// Ends the transfer that PortOpen started.
+			m_transferActive = false;
 			try
 			{
 				// Close is called only when the link reports being online, so calling this twice
@@ -1996,6 +2012,9 @@ namespace Dorsara.Gps
 
 			try
 			{
+				// A transfer runs from here until PortClose, so none other can start meanwhile.
+				m_transferActive = true;
+
 				//Disallow if the port is NONE!
 				if (m_port == 0)
 				{

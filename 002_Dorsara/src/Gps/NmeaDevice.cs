@@ -241,9 +241,6 @@ namespace Dorsara.Gps
                 throw new System.ArgumentOutOfRangeException(ERR_PORT_RANGE);
             }
 
-            // The port is saved before the speed is checked, so a bad speed still leaves the new
-            // port in place while the old speed stays.
-            m_port = port; // Save the port
             // Only the six listed rates are accepted, and a rate such as 38400 throws.
             switch (speed)
             {
@@ -258,6 +255,8 @@ namespace Dorsara.Gps
                 default:    // Otherwise raise an error
                     throw new System.ArgumentOutOfRangeException(ERR_BAUD_RANGE);
             }
+            // The port is saved only once the speed is accepted, so a bad speed changes nothing.
+            m_port = port; // Save the port
         }
 
         /// <summary>
@@ -511,7 +510,7 @@ namespace Dorsara.Gps
         /// </summary>
         private void WriteToCaptureFile(Sentence p_objSentence, string p_strFilter)
         {
-            StreamWriter objStreamWriter;
+            StreamWriter objStreamWriter = null;
             string sData = "";
 
             try
@@ -534,9 +533,6 @@ namespace Dorsara.Gps
                         sData = p_objSentence.ToString();
                         objStreamWriter.Write(sData);
                     }
-                    // If a write throws, this Close is skipped and the file handle stays open
-                    // until it is finalised.
-                    objStreamWriter.Close();
                 }
             }
             catch (Exception)
@@ -544,6 +540,14 @@ namespace Dorsara.Gps
                 // Closing port or thread termination issues can cause 
                 // this operation to error which is handled in the calling procedure. 
                 throw;
+            }
+            finally
+            {
+                // Closed even when a write throws.
+                if (objStreamWriter != null)
+                {
+                    objStreamWriter.Close();
+                }
             }
         }
 

@@ -87,6 +87,10 @@ namespace Dorsara.Gps.Garmin
 		public void PortOpen()
 		{
 			string[] devices = GetConnectedDeviceNames();
+			if (devices.Length == 0)
+			{
+				throw new USBTransportException(ERR_9000_MSG);
+			}
 			PortOpen(devices[0]);
 		}
 

@@ -100,7 +100,8 @@ namespace Dorsara.Gps.Garmin
         }
 
         /// <summary>
-        /// Stops the worker first, then frees the native buffers it reads into.
+        /// Stops the worker first, then frees the native buffers it reads into and, on Dispose,
+        /// the wait handles; a second call does nothing.
         /// </summary>
         private void Dispose(bool disposing)
         {
@@ -109,6 +110,17 @@ namespace Dorsara.Gps.Garmin
                 Stop();
                 interruptInBuffer.Dispose();
                 bulkInBuffer.Dispose();
+                if (disposing)
+                {
+                    startTransmitEvent.Close();
+                    transmitCompleteEvent.Close();
+                    startReceiveEvent.Close();
+                    receiveCompleteEvent.Close();
+                    pingEvent.Close();
+                    pingResponseEvent.Close();
+                    exitThreadEvent.Close();
+                }
+                disposed = true;
             }
         }
         #endregion

@@ -98,7 +98,7 @@ namespace Dorsara.Gps.Garmin.Usb
 
         /// <summary>
         /// Runs from both Dispose and the finalizer, and stops the worker before freeing the native
-        /// buffers it reads into.
+        /// buffers it reads into and, on Dispose, the wait handles; a second call does nothing.
         /// </summary>
         private void Dispose(bool disposing)
         {
@@ -108,6 +108,17 @@ namespace Dorsara.Gps.Garmin.Usb
 
                 interruptInBuffer.Dispose();
                 bulkInBuffer.Dispose();
+                if (disposing)
+                {
+                    startTransmitEvent.Close();
+                    transmitCompleteEvent.Close();
+                    startReceiveEvent.Close();
+                    receiveCompleteEvent.Close();
+                    pingEvent.Close();
+                    pingResponseEvent.Close();
+                    exitThreadEvent.Close();
+                }
+                disposed = true;
             }
         }
 
