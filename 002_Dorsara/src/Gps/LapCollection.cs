@@ -111,7 +111,7 @@ namespace Dorsara.Gps
 
                 // Check root
                 if( objXmlDoc.DocumentElement.Name == XML_ROOT ){
-                    // Run through first child's laps
+                    // Run through the root's laps
                     foreach( System.Xml.XmlNode N in objXmlDoc.DocumentElement.ChildNodes ) {
                         // Check childnode, if lap load and add
                         try {
