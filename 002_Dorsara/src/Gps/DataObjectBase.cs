@@ -20,10 +20,7 @@ namespace Dorsara.Gps
             double result = 0;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToDouble(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToDouble(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -41,10 +38,7 @@ namespace Dorsara.Gps
             short result = 0;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToInt16(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToInt16(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -62,10 +56,7 @@ namespace Dorsara.Gps
             byte result = 0;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToByte(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToByte(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -80,10 +71,7 @@ namespace Dorsara.Gps
             int result = 0;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToInt32(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToInt32(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -98,10 +86,7 @@ namespace Dorsara.Gps
             float result = 0;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToSingle(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
@@ -119,16 +104,24 @@ namespace Dorsara.Gps
             bool result = false;
             try
             {
-                // A missing or empty node keeps the default.
-                string strValue = ReadXMLNodeAsString(objDocument, strXpath);
-                if (strValue.Length > 0)
-                    result = Convert.ToBoolean(strValue, System.Globalization.CultureInfo.InvariantCulture);
+                result = Convert.ToBoolean(ReadXMLNodeAsValue(objDocument, strXpath), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (NullReferenceException)
             {
                 // do nothing
             }
             return result;
+        }
+
+
+        /// <summary>
+        /// The node's text for the number and boolean readers: null when the node is missing or
+        /// empty, which Convert turns into the default (0 or false).
+        /// </summary>
+        private string ReadXMLNodeAsValue(XmlDocument objDocument, string strXpath)
+        {
+            string strValue = ReadXMLNodeAsString(objDocument, strXpath);
+            return strValue.Length > 0 ? strValue : null;
         }
 
 
