@@ -1,4 +1,4 @@
-// The add-in's button in the stand-in host (issue 3): ZennoMex.RetrieveGPSData.OnClick with no unit
+// The add-in's button in the stand-in host: ZennoMex.RetrieveGPSData.OnClick with no unit
 // on COM1, a folder presented as a Garmin USB disk through the USBNames stand-in
 // (stubs/USBNames/present-disk.sh), and the save dialog and message box answered in-process.
 // Needs MONO_IOMAP=all (the add-in builds paths with backslashes) and an X display (xvfb-run).

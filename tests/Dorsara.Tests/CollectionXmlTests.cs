@@ -9,7 +9,7 @@ using Xunit;
 namespace Dorsara.Tests
 {
     /// <summary>
-    /// Issue 2, job 1: the data collections' XML export and import, XSLT on export, and DataSet
+    /// The data collections' XML export and import, XSLT on export, and DataSet
     /// export; then the faults found in the rules these rest on.
     /// </summary>
     public class CollectionXmlTests

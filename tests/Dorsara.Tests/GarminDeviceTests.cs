@@ -1,4 +1,4 @@
-// Downloading over the Garmin serial protocol (issue 4): Dorsara.Gps.GarminDevice over the serial
+// Downloading over the Garmin serial protocol: Dorsara.Gps.GarminDevice over the serial
 // Link against the stand-in unit stubs/garmin-unit/garmin_unit.py, which links a pseudo-terminal as
 // COM1 in a temp folder made the working directory (Mono opens SerialPort "COM1" as ./COM1).
 // The add-in's protocol path runs through ZennoMex.RetrieveGPSData in the stand-in host.

@@ -1,4 +1,4 @@
-// Coordinate conversion (issue 2): Dorsara.Gis.Convert.ToEastingNorthing.
+// Coordinate conversion: Dorsara.Gis.Convert.ToEastingNorthing.
 using System;
 using System.Globalization;
 using System.IO;

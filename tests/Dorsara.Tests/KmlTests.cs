@@ -9,7 +9,7 @@ using Xunit;
 namespace Dorsara.Tests
 {
     /// <summary>
-    /// Issue 6: DeviceBase.SaveToKml through GarminDevice, with the stylesheet embedded in the
+    /// DeviceBase.SaveToKml through GarminDevice, with the stylesheet embedded in the
     /// library. Needs MONO_IOMAP=all: the file path is built with a backslash.
     /// </summary>
     public class KmlTests

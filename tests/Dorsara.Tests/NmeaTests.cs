@@ -6,7 +6,7 @@ using Xunit;
 namespace Dorsara.Tests
 {
     /// <summary>
-    /// Issue 2, job 3: NMEA sentences parse a well-formed line into their fields, and a wrong
+    /// NMEA sentences parse a well-formed line into their fields, and a wrong
     /// checksum raises the library's checksum error. Checksums are the XOR of the characters
     /// between '$' and '*'.
     /// </summary>

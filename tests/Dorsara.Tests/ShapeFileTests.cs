@@ -1,4 +1,4 @@
-// Saving waypoints, routes and tracklogs as an Esri shapefile (issue 5), through GarminDevice as the
+// Saving waypoints, routes and tracklogs as an Esri shapefile, through GarminDevice as the
 // program's DeviceBase. The .dbf is written through the stand-in dBase ODBC driver
 // (stubs/dbase-odbc, registered by stubs/bin/odbcinst.ini); the runner sets MONO_IOMAP=all.
 using System;
