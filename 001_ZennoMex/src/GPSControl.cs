@@ -38,8 +38,7 @@ namespace ZennoMex
         /// </summary>
         public XDocument GetGpxDoc(string sFile)
         {
-            XDocument gpxDoc = XDocument.Load(sFile);
-            return gpxDoc;
+            return XDocument.Load(sFile);
         }
         /// <summary>
         /// The parsing methods combine this namespace with each local name, so elements in any
@@ -47,8 +46,7 @@ namespace ZennoMex
         /// </summary>
         private XNamespace GetGpxNameSpace()
         {
-            XNamespace gpx = XNamespace.Get("http://www.topografix.com/GPX/1/1");
-            return gpx;
+            return XNamespace.Get("http://www.topografix.com/GPX/1/1");
         }
         /// <summary>
         /// Returns four strings. Slot 0 is the access mode: "protocol", "USB", or empty when
@@ -349,15 +347,13 @@ namespace ZennoMex
         /// </summary>
         public List<ESRI.ArcGISExplorer.Mapping.MapItem> GPXWaypointsToNotes(Dorsara.Gps.WaypointCollection waypoints)
         {
-            Map currentMap = ESRI.ArcGISExplorer.Application.Application.ActiveMapDisplay.Map;
-
             List<MapItem> notes = new List<MapItem>();
 
             foreach (Waypoint wpt in waypoints)
             {
 
                 Point pt = ESRI.ArcGISExplorer.Geometry.Point.CreateFromLatitudeLongitude(wpt.Latitude, wpt.Longitude, ESRI.ArcGISExplorer.Geometry.CoordinateSystem.GeographicCoordinateSystems.World.WGS1984);
-                pt.Z = Convert.ToDouble(wpt.Altitude);
+                pt.Z = wpt.Altitude;
                 // Create a note
                 Note ptnote = new Note(wpt.Identifier, pt,ESRI.ArcGISExplorer.Mapping.Symbol.Marker.Flag.Green);
                 ptnote.Popup.Content = wpt.Timestamp.ToString();
@@ -451,8 +447,6 @@ namespace ZennoMex
         /// </summary>
         public List<Note> GPXTracksToLine(Dorsara.Gps.Tracklog trk)
         {
-            Map currentMap = ESRI.ArcGISExplorer.Application.Application.ActiveMapDisplay.Map;
-
             List<ESRI.ArcGISExplorer.Mapping.Note> notes = new List<Note>();
 
             TrackpointCollection tpts = trk.Trackpoints;
@@ -462,8 +456,8 @@ namespace ZennoMex
             foreach (Trackpoint trkp in tpts)
             {
 
-                Point routePt = Point.CreateFromLatitudeLongitude(Convert.ToDouble(trkp.Latitude), Convert.ToDouble(trkp.Longitude), CoordinateSystem.GeographicCoordinateSystems.World.WGS1984);
-                routePt.Z = Convert.ToDouble(trkp.Altitude);
+                Point routePt = Point.CreateFromLatitudeLongitude(trkp.Latitude, trkp.Longitude, CoordinateSystem.GeographicCoordinateSystems.World.WGS1984);
+                routePt.Z = trkp.Altitude;
                 gpsRoute.AddPoint(routePt);
             }
             // Create new note using the track information

@@ -35,33 +35,33 @@ namespace ZennoMex
        /// </summary>
        public override void OnClick()
        {
-            DeviceBase gDevE;
+            DeviceBase gpsDevice;
             string gfNameComplete="";
-            string[] ggpsAttributesArray={"","","",""};
+            string[] gpsAttributesArray;
             string gpsData = "";
             
-            WaypointCollection gpsWysPts = new WaypointCollection();
+            WaypointCollection gpsWayPts = new WaypointCollection();
             Tracklog gpsTrkLog = new Tracklog();
             
-            List<ESRI.ArcGISExplorer.Mapping.MapItem> gpsWayPtsNotes = new List<ESRI.ArcGISExplorer.Mapping.MapItem>();
-            List<ESRI.ArcGISExplorer.Mapping.Note> gpsTrkPtsNotes = new List<ESRI.ArcGISExplorer.Mapping.Note>();
+            List<ESRI.ArcGISExplorer.Mapping.MapItem> gpsWayPtsNotes;
+            List<ESRI.ArcGISExplorer.Mapping.Note> gpsTrkPtsNotes;
 
-            gDevE = new GarminDevice();
+            gpsDevice = new GarminDevice();
 
             GPSControl gpsC = new GPSControl();
 
-            ggpsAttributesArray= gpsC.GetTypeofGPS(gDevE);
+            gpsAttributesArray= gpsC.GetTypeofGPS(gpsDevice);
             
-            if (ggpsAttributesArray[0] == "protocol")
+            if (gpsAttributesArray[0] == "protocol")
             {
-                gpsWysPts = gDevE.GetWaypoints();
-                TracklogCollection AllTracklogs = gDevE.GetTracklogs();
+                gpsWayPts = gpsDevice.GetWaypoints();
+                TracklogCollection AllTracklogs = gpsDevice.GetTracklogs();
                 // Only the first tracklog the device returns is kept; with none, the track stays
                 // empty and the waypoints are still saved.
                 if (AllTracklogs.Count > 0) gpsTrkLog = AllTracklogs[0];
             }
             else
-                if (ggpsAttributesArray[0] == "")
+                if (gpsAttributesArray[0] == "")
                 {
                     MessageBox.Show("No compatible USB device found.", "ERROR");
                     return;
@@ -70,11 +70,10 @@ namespace ZennoMex
                 {
                     // In USB mode, slot 2 holds the device's output GPX file, which is the file
                     // the track is read from.
-                    gpsData = ggpsAttributesArray[2];
+                    gpsData = gpsAttributesArray[2];
 
                     //Load in the tracks for the specified garmin device
-                    XDocument gpxTracks = new XDocument();
-                    gpxTracks = gpsC.GetGpxDoc(gpsData);
+                    XDocument gpxTracks = gpsC.GetGpxDoc(gpsData);
                     // Download the tracks
                     gpsTrkLog = gpsC.DownloadGPXTracks(gpxTracks);
 
@@ -96,7 +95,7 @@ namespace ZennoMex
                     }
                     // Use the last date and first date in the trackpoint collection to incrementally
                     // process waypoint files
-                    var gpsfiles = from file in new DirectoryInfo(ggpsAttributesArray[3]).GetFiles()
+                    var gpsfiles = from file in new DirectoryInfo(gpsAttributesArray[3]).GetFiles()
                                    where (file.LastWriteTime.Date >= firstTrkDate.Date &&
                                    file.LastWriteTime.Date <= lastTrkDate.Date)
                                    select file;
@@ -104,41 +103,39 @@ namespace ZennoMex
                     // Each file in the input folder whose last-write day falls within the track's
                     // day range is loaded as GPX, and its waypoints are appended; a file that is
                     // not valid XML throws.
-                    XDocument gpxWayPoints = new XDocument();
-                    WaypointCollection tmpWpts = new WaypointCollection();               
+                    XDocument gpxWayPoints;
+                    WaypointCollection tmpWpts;
                     
                     foreach (var gpsdownfile in gpsfiles)
                     {
-                        gpxWayPoints = new XDocument();
                         gpxWayPoints = gpsC.GetGpxDoc(gpsdownfile.FullName);
                         tmpWpts = gpsC.DownloadGPXWaypoints(gpxWayPoints);
                         foreach (Waypoint tWp in tmpWpts)
                         {
-                            gpsWysPts.Add(tWp);
+                            gpsWayPts.Add(tWp);
                         }
                     }
                 }
            {
                // Reached after either source branch has filled the tracklog and waypoint
                // collections.
-               if (ggpsAttributesArray[0] != "")
+               if (gpsAttributesArray[0] != "")
                     {
                        //Put the information on a variable then into the gpx file
-                        gpsData = gpsC.BuildGPXFile(gpsTrkLog, gpsWysPts);
+                        gpsData = gpsC.BuildGPXFile(gpsTrkLog, gpsWayPts);
 
-                        gfNameComplete = gpsC.SaveGPXFile(gpsData,ggpsAttributesArray[0]);
+                        gfNameComplete = gpsC.SaveGPXFile(gpsData,gpsAttributesArray[0]);
 
                         // An empty name means the user cancelled or nothing was written, so the
                         // map is left unchanged.
                         if (gfNameComplete != "")
                         {
                             //Standard way to extract waypoints
-                            XDocument gpxDoc = new XDocument();
                             // The saved file is parsed back, so the map shows exactly what was
                             // written, through the same parsing used for any GPX file.
-                            gpxDoc = gpsC.GetGpxDoc(gfNameComplete);
-                            gpsWysPts = gpsC.DownloadGPXWaypoints(gpxDoc);
-                            gpsWayPtsNotes = gpsC.GPXWaypointsToNotes(gpsWysPts); 
+                            XDocument gpxDoc = gpsC.GetGpxDoc(gfNameComplete);
+                            gpsWayPts = gpsC.DownloadGPXWaypoints(gpxDoc);
+                            gpsWayPtsNotes = gpsC.GPXWaypointsToNotes(gpsWayPts); 
                             //Standard way to extract trackpoints
                             gpsTrkLog = gpsC.DownloadGPXTracks(gpxDoc);
                             gpsTrkPtsNotes = gpsC.GPXTracksToLine(gpsTrkLog); 
@@ -172,9 +169,9 @@ namespace ZennoMex
                         ESRI.ArcGISExplorer.Mapping.Folder ptsFolder = new ESRI.ArcGISExplorer.Mapping.Folder(newfolder, nts);
                         foreach (ESRI.ArcGISExplorer.Mapping.Note trksnote in trks)
                         {
-                            trksnote.MoveTo((ESRI.ArcGISExplorer.Mapping.IMapItemParent)ptsFolder);
+                            trksnote.MoveTo(ptsFolder);
                         }
-                        ptsFolder.MoveTo((ESRI.ArcGISExplorer.Mapping.IMapItemParent)productFolder);
+                        ptsFolder.MoveTo(productFolder);
                         currentmap.ChildItems.Add(productFolder);
         }
     }
