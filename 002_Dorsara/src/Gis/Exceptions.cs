@@ -43,14 +43,14 @@ namespace Dorsara.Gis
         }
     }
 
-    internal class AttrributeException : ExceptionBase
+    internal class AttributeException : ExceptionBase
     {
-        public AttrributeException(string Message)
+        public AttributeException(string Message)
             : base(Message)
         {
         }
 
-        public AttrributeException(string Message, Exception e)
+        public AttributeException(string Message, Exception e)
             : base(Message, e)
         {
         }

@@ -406,7 +406,7 @@ namespace Dorsara.Gis.Shape
 
         /// <summary>
         /// The first call fixes the file's shape type and attribute schema, and every later call
-        /// must match both. Errors, including ShapeTypeException and AttrributeException, reach the
+        /// must match both. Errors, including ShapeTypeException and AttributeException, reach the
         /// caller wrapped in ShapeException.
         /// </summary>
         public void AppendShape(ShapeBase Shape, Attributes Attributes)
@@ -421,7 +421,7 @@ namespace Dorsara.Gis.Shape
                         throw new ShapeTypeException(ERR_MSG_1001);
                     // check attribute compatibility
                     if (!CompareAttributes(m_objAttributesDefinition, Attributes))
-                        throw new AttrributeException(ERR_MSG_1002);
+                        throw new AttributeException(ERR_MSG_1002);
                 }
                 else
                 {
