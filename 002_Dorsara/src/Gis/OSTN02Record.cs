@@ -21,9 +21,8 @@ namespace Dorsara.Gis
         public OSTN02Record(LatitudeLongitudeCoordinates coordinates, string dataFileName)
         {
             LoadRecord(
-                ((EastingNorthingCoordinates) 
-                    Convert.ToEastingNorthing(
-                        new Grs80Ellipsoid(), new BngProjection(), coordinates)),
+                Convert.ToEastingNorthing(
+                    new Grs80Ellipsoid(), new BngProjection(), coordinates),
                         coordinates.ElipsoidalHeight, dataFileName);
         }
 
@@ -36,8 +35,8 @@ namespace Dorsara.Gis
         {
             TextReader input = new StreamReader(dataFileName);
 
-            List<int> lines = new List<int>();
-            string[] line = new string[4];
+            List<int> recordNumbers = new List<int>();
+            string[] recordLines = new string[4];
 
             // Finds the whole-kilometre cell holding the point: easting 412345 and northing 256789
             // give indexes 412 and 256, so the cell's south-west corner is at 412000, 256000.
@@ -49,10 +48,10 @@ namespace Dorsara.Gis
             
             // Corners are listed south-west, south-east, north-east, north-west, which is the
             // order the interpolation weights below expect.
-            lines.Add(CalculateRecordNumber(index_x, index_y));
-            lines.Add(CalculateRecordNumber(index_x + 1, index_y));
-            lines.Add(CalculateRecordNumber(index_x + 1, index_y+1));
-            lines.Add(CalculateRecordNumber(index_x, index_y+1));
+            recordNumbers.Add(CalculateRecordNumber(index_x, index_y));
+            recordNumbers.Add(CalculateRecordNumber(index_x + 1, index_y));
+            recordNumbers.Add(CalculateRecordNumber(index_x + 1, index_y+1));
+            recordNumbers.Add(CalculateRecordNumber(index_x, index_y+1));
 
             int cnt = 0;
             // The file is closed once the four corners are read, or on an error.
@@ -70,9 +69,9 @@ namespace Dorsara.Gis
                     {
                         // Matching the record number followed by a comma keeps record 1798 from
                         // matching a line for 17986. Reading stops once all four corners are found.
-                        if (next_line.StartsWith(lines[i].ToString().Trim() + ","))
+                        if (next_line.StartsWith(recordNumbers[i].ToString().Trim() + ","))
                         {
-                            line[i] = next_line;
+                            recordLines[i] = next_line;
                             cnt++;
                         }
                     }
@@ -84,10 +83,10 @@ namespace Dorsara.Gis
             string[] information3;
             string[] information4;
 
-            information = line[0].Split(",".ToCharArray());
-            information2 = line[1].Split(",".ToCharArray());
-            information3 = line[2].Split(",".ToCharArray());
-            information4 = line[3].Split(",".ToCharArray());
+            information = recordLines[0].Split(",".ToCharArray());
+            information2 = recordLines[1].Split(",".ToCharArray());
+            information3 = recordLines[2].Split(",".ToCharArray());
+            information4 = recordLines[3].Split(",".ToCharArray());
 
             // Fields 3, 4 and 5 of each corner record feed the east shift, the north shift and the
             // geoid height, written with a decimal point whatever the culture.
