@@ -167,7 +167,7 @@ namespace Dorsara.Gis.Shape
                     bytIndexRecords = ByteConcat(bytIndexRecords, ConvertToByte(intContentLength, ByteOrder.ByteOrderBigEndian));
                 }
 
-                // Create Mian File Header
+                // Create Main File Header
 
                 m_intFileLength = (bytRecords.Length / 2) + 50;
 
@@ -235,9 +235,9 @@ namespace Dorsara.Gis.Shape
 
 
                 // Write File
-                var objRs = File.OpenWrite(strShxFullFilename);
-                objRs.Write(bytIndex, 0, bytIndex.Length);
-                objRs.Close();
+                var objShxFs = File.OpenWrite(strShxFullFilename);
+                objShxFs.Write(bytIndex, 0, bytIndex.Length);
+                objShxFs.Close();
 
             }
             catch (Exception ex)
@@ -254,7 +254,6 @@ namespace Dorsara.Gis.Shape
         private void CreateDataFile(string p_strFolder, string p_strFilename)
         {
             // Create string variables
-            var strFullFilename = "";
             var strProvider = "";
             var strQuery = "";
             var strDataType = "";
@@ -283,10 +282,7 @@ namespace Dorsara.Gis.Shape
                 if (File.Exists(strDataFilename))
                     File.Delete(strDataFilename);
 
-                // Create the DBF File
-                strFullFilename = strDataFilename;
-
-                // Create the OBDC Connection String
+                // Create the ODBC Connection String
                 strProvider = "DRIVER={Microsoft dBase Driver (*.dbf)};DBQ=" + strDataFolder + ";DefaultDir=" + strDataFolder + ";DriverId=533;MaxBufferSize=2048;PageTimeout=5";
 
                 // Start Create Table Query String
@@ -330,7 +326,7 @@ namespace Dorsara.Gis.Shape
                         var objCmd = new OdbcCommand();
 
                         // Start Insert Query String
-                        strQuery = "INSERT INTO " + strFullFilename + " (";
+                        strQuery = "INSERT INTO " + strDataFilename + " (";
                         // Column names come from this row's own attributes; AppendShape has
                         // checked that they match the table's names in the same order.
                         foreach (Attribute ThisAttribute in ThisAttributeCollection)
@@ -395,7 +391,7 @@ namespace Dorsara.Gis.Shape
                 Directory.CreateDirectory(Folder);
             // With no shapes appended, nothing is written and any existing files of that name are
             // left as they are.
-            if (m_colShapes.Count > 0) //make sure something has been added to the colection first
+            if (m_colShapes.Count > 0) //make sure something has been added to the collection first
             {
                 // If writing the binary files fails, the exception leaves Save before the table is
                 // created.
