@@ -1,7 +1,7 @@
 namespace Dorsara.Gis.Coordinates
 {
 	/// <summary>
-	/// The Osgb36GeoidDatumIndexer enumerated constant is used to indicate the Geoid heights 
+	/// The Osgb36GeoidDatum enumeration is used to indicate the Geoid heights 
 	/// datum file to be used when accessing the Geoid height from the Datum file. A Datum 
 	/// covers various regions at various resolutions.
 	/// </summary>

@@ -10,10 +10,10 @@ namespace Dorsara.Gis.Projections
         private const double E = 400000;
         private const double TO_LAT = 49;
         private const double TO_LONG = -2;
-        private const double N_NH = -100000;
+        private const double N = -100000;
 
         public BngProjection()
-            : base(SCALE_FACTOR, E, N_NH, TO_LAT, TO_LONG)
+            : base(SCALE_FACTOR, E, N, TO_LAT, TO_LONG)
         {
         }
     }
