@@ -77,7 +77,7 @@ namespace Dorsara.Gps.Nmea
 		/// </summary>
 		internal double FormatNumber(string Number)
 		{
-			double lngRetVal = 0;
+			double dblRetVal = 0;
 			int i = 0;
 			int j = 0;
 			string strTemp = "";
@@ -92,7 +92,7 @@ namespace Dorsara.Gps.Nmea
 			
 					if(i>0)
 					{
-						lngRetVal = Convert.ToDouble(Number.Substring(0,i), CultureInfo.InvariantCulture);
+						dblRetVal = Convert.ToDouble(Number.Substring(0,i), CultureInfo.InvariantCulture);
 						// j is the count of digits after the point, so the fraction is scaled by
 						// 10^j. For "7.038", j = 3 and 38 / 1000 = 0.038.
 						j = Number.Length - (i + 1);
@@ -104,19 +104,19 @@ namespace Dorsara.Gps.Nmea
 						else
 						{
 							dblTemp = Convert.ToDouble(strTemp, CultureInfo.InvariantCulture);
-							dblTemp = dblTemp / (double)(Math.Pow(10,(double)j));
+							dblTemp = dblTemp / Math.Pow(10,(double)j);
 						}
 						// The fraction carries the number's sign: "-34.2" is -34 - 0.2.
-						lngRetVal = Number.Trim().StartsWith("-") ? lngRetVal - dblTemp : lngRetVal + dblTemp;
+						dblRetVal = Number.Trim().StartsWith("-") ? dblRetVal - dblTemp : dblRetVal + dblTemp;
 					}
 					else
 					{
-						lngRetVal = Convert.ToDouble(Number, CultureInfo.InvariantCulture);
+						dblRetVal = Convert.ToDouble(Number, CultureInfo.InvariantCulture);
 					}
 				}
 				else
 				{
-					lngRetVal = 0;
+					dblRetVal = 0;
 				}
 			}
 			catch (Exception objErr)
@@ -124,7 +124,7 @@ namespace Dorsara.Gps.Nmea
 				throw objErr;
 			}
 			
-			return lngRetVal;
+			return dblRetVal;
 		}
 		
 		/// <summary>
@@ -390,7 +390,7 @@ namespace Dorsara.Gps.Nmea
 					}
 						
 
-					dblRetVal = dblDegrees + (dblMinutes / (double)60);
+					dblRetVal = dblDegrees + (dblMinutes / 60);
 
 					if (strLastCharacter.CompareTo("S") == 0 || strLastCharacter.CompareTo("W") == 0)
 					{
