@@ -252,7 +252,7 @@ namespace Dorsara.Gps.Nmea
 		/// Geodial Height
 		/// </summary>
 		/// <value>
-		/// The height of geoid along the WSG-84 earths ellipsoid
+		/// The height of geoid along the WGS-84 earths ellipsoid
 		/// </value>
 		public double GeoidalHeight
 		{

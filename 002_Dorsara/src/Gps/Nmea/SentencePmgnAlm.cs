@@ -20,9 +20,9 @@ namespace Dorsara.Gps.Nmea
         private int m_eccentricity;
         private int m_refTime;
         private int m_inclinationAngle;
-        private int m_rightAscentionRate;
+        private int m_rightAscensionRate;
         private int m_rootSemiMajorAxis;
-        private int m_perigree;
+        private int m_perigee;
         private int m_longitudeOfAscensionNode;
         private int m_meanAnomaly;
         private int m_clockF0;
@@ -118,7 +118,7 @@ namespace Dorsara.Gps.Nmea
 
             if (base.SentenceItemExists(9))
             {
-                this.m_rightAscentionRate = Convert.ToInt32(base.m_astrSentence[9], 16);
+                this.m_rightAscensionRate = Convert.ToInt32(base.m_astrSentence[9], 16);
             }
 
             if (base.SentenceItemExists(10))
@@ -128,7 +128,7 @@ namespace Dorsara.Gps.Nmea
 
             if (base.SentenceItemExists(11))
             {
-                this.m_perigree = Convert.ToInt32(base.m_astrSentence[11], 16);
+                this.m_perigee = Convert.ToInt32(base.m_astrSentence[11], 16);
             }
 
             if (base.SentenceItemExists(12))
@@ -233,7 +233,7 @@ namespace Dorsara.Gps.Nmea
         /// </summary>
         public int RightAscensionRate
         {
-            get { return this.m_rightAscentionRate; }
+            get { return this.m_rightAscensionRate; }
         }
 
         /// <summary>
@@ -245,11 +245,11 @@ namespace Dorsara.Gps.Nmea
         }
 
         /// <summary>
-        /// The perigree.
+        /// The perigee.
         /// </summary>
         public int Perigee
         {
-            get { return this.m_perigree; }
+            get { return this.m_perigee; }
         }
 
         /// <summary>
