@@ -217,7 +217,7 @@ namespace Dorsara.Gps
             objSentence = new Nmea.Sentence("$PMGNCMD,HANDON*");
             TransmitData(objSentence);
 
-        } // CommnandHandOn
+        } // CommandOn
 
         private void CommandRoute()
         {
@@ -292,7 +292,7 @@ namespace Dorsara.Gps
         private void CommandNmeaOff()
         {
             Nmea.Sentence objSentence;
-            objSentence = new Nmea.Sentence("$PMGNCMD,NMEAOFF*".ToString(CultureInfo.InvariantCulture));
+            objSentence = new Nmea.Sentence("$PMGNCMD,NMEAOFF*");
             TransmitData(objSentence);
         }
 
@@ -682,7 +682,7 @@ namespace Dorsara.Gps
 			bool blnEnd = false;
 			int intTotalMessages = 0;
 			int intCounter = 0;
-			double lngBaseCount = 0;
+			double dblBaseCount = 0;
 			
 			if (m_transferActive) 
 			{
@@ -760,8 +760,8 @@ namespace Dorsara.Gps
 					{
 						// Progress is a share of the total message count reported by the almanac
 						// sentences. With 31 messages, iteration 10 gives 100/31*10 = 32.
-						lngBaseCount = 100d / intTotalMessages * intCounter;
-						Progress(this, new ProgressEventArgs(Limit((int)lngBaseCount, 0, 100)));
+						dblBaseCount = 100d / intTotalMessages * intCounter;
+						Progress(this, new ProgressEventArgs(Limit((int)dblBaseCount, 0, 100)));
 					}
 					
 					//Ensures the windows handles are free so the UI doesn't hang.
@@ -807,7 +807,7 @@ namespace Dorsara.Gps
 			Trackpoint objTrackpoint = null;
 			int intCounter = 0;
 			bool blnEnd = false;
-			double intTotal = 0;
+			double dblTotal = 0;
 			string strCurrentTrack = null;
 
 			if (m_transferActive) 
@@ -896,8 +896,8 @@ namespace Dorsara.Gps
 					{
 						// Progress is measured against the estimate m_trackpointTotal, 300 by
 						// default. For example, 150 points gives 50.
-						intTotal = 100d / m_trackpointTotal * intCounter;
-						Progress(this, new ProgressEventArgs(Limit((int)intTotal, 0, 100)));
+						dblTotal = 100d / m_trackpointTotal * intCounter;
+						Progress(this, new ProgressEventArgs(Limit((int)dblTotal, 0, 100)));
 					}
 					
 					//Ensures the windows handles are free so the UI doesn't hang.
@@ -956,8 +956,8 @@ namespace Dorsara.Gps
 			int intRouteNumber = 0;
 			string strRouteIdentifier = "";
 			int intRoutePoints = 0;
-			double intTotal = 0;
-			double lngPercentBase = 50; //Divides the progress bar in two.
+			double dblTotal = 0;
+			double dblPercentBase = 50; //Divides the progress bar in two.
 			Dorsara.Gps.Nmea.SentencePmgnRte[] objRoutePoints = new Dorsara.Gps.Nmea.SentencePmgnRte[0];
 			
 			if (m_transferActive) 
@@ -1010,8 +1010,8 @@ namespace Dorsara.Gps
 					{
 						// Reading the route sentences fills only the first half of the bar. With 4
 						// messages, message 2 gives 100/4*2/2 = 25, and the last message gives 50.
-						intTotal = 100d / intTotalMessages * intMessageNumber / 2;
-						Progress(this, new ProgressEventArgs(Limit((int)intTotal, 0, 100)));
+						dblTotal = 100d / intTotalMessages * intMessageNumber / 2;
+						Progress(this, new ProgressEventArgs(Limit((int)dblTotal, 0, 100)));
 					}
 					
 					//Ensures the windows handles are free so the UI doesn't hang.
@@ -1032,13 +1032,13 @@ namespace Dorsara.Gps
 					//Get the waypoints (with using a 50% deminisher and offset. The route transfer
 					//is over, so its port is closed and GetWaypoints starts a transfer of its own.
 					PortClose();
-					WaypointCollection objWptColl = GetWaypoints(2, (int)lngPercentBase);
+					WaypointCollection objWptColl = GetWaypoints(2, (int)dblPercentBase);
 			
-					//Create new objRoute objects using Waypoint objects in the collection.
+					//Create new Route objects using Waypoint objects in the collection.
 					foreach (Dorsara.Gps.Nmea.SentencePmgnRte objPoint in objRoutePoints)
 					{
 
-						// Calcul/ate the percentage that is to be read.
+						// Calculate the percentage that is to be read.
 						intRoutePoints ++;
 
 						// Determine the message type.
@@ -1049,20 +1049,20 @@ namespace Dorsara.Gps
 							case "C":
 
 								// New route number. 
-								// "while" hits it more than once. We ONLY want objColl objRoute to be added ONCE.
+								// "while" hits it more than once. We ONLY want each route to be added to objColl ONCE.
 								if (intRouteNumber != objPoint.RouteNumber)
 								{
 
 									// Store the route number.
 									intRouteNumber = objPoint.RouteNumber;
 
-									// Add the objRouteect with the the waypoints.
+									// Add the route object with its waypoints.
 									if (objRoute != null)
 									{
 										objColl.Add(objRoute);
 									}
 
-									// Create new route objRoute.
+									// Create new route object.
 									objRoute = new Route();
 									objRoute.Number = (short)objPoint.RouteNumber;
 									objRoute.Identifier = strRouteIdentifier;
@@ -1070,22 +1070,22 @@ namespace Dorsara.Gps
 								}
 								
 								// Variables.
-								foreach (Dorsara.Gps.Nmea.PmgnRteRoutePoint objWaypoint in objPoint.RoutePoints)
+								foreach (Dorsara.Gps.Nmea.PmgnRteRoutePoint objRoutePoint in objPoint.RoutePoints)
 								{
 									// Empty name slots, such as the unused half of an odd-length
 									// final pair, add no waypoint.
-									if (objWaypoint.Name.Length > 0) 
+									if (objRoutePoint.Name.Length > 0) 
 									{
 										// A name with no matching downloaded waypoint still yields
 										// a Waypoint that carries only that identifier.
-										Waypoint objTheWaypoint = FindWaypoint(objWptColl, objWaypoint.Name);
+										Waypoint objTheWaypoint = FindWaypoint(objWptColl, objRoutePoint.Name);
 										// The route keeps the order of names in the sentences.
 										objRoute.Waypoints.Add(objTheWaypoint);
 									}
 								}
 								break;
 
-							// Data information (PmgnRteRoutPoint sentences)
+							// Data information (PmgnRteRoutePoint sentences)
 							case "M":
 								// Do Nothing.
 								break;
@@ -1095,18 +1095,18 @@ namespace Dorsara.Gps
 						if (Progress != null)
 						{
 							// In this phase progress always reports 100 for each route point.
-							intTotal = 100d;
-							Progress(this, new ProgressEventArgs(Limit((int)intTotal, 0, 100)));
+							dblTotal = 100d;
+							Progress(this, new ProgressEventArgs(Limit((int)dblTotal, 0, 100)));
 						}
 					
 						//Ensures the windows handles are free so the UI doesn't hang.
 						System.Windows.Forms.Application.DoEvents();
 				
-					} // foreach objRoute name.
+					} // foreach route sentence.
 
 				} // if no route names found.
 
-				// Add the final objRouteect unless Nothing.
+				// Add the final route object unless Nothing.
 				if (objRoute != null)
 				{
 					// The last route is never closed by a route number change, so it is added
@@ -1597,7 +1597,7 @@ namespace Dorsara.Gps
 				foreach (Route objRte in routes)
 				{
 
-					// Determine how many objMessenge's we have to send and store in a collection
+					// Determine how many sentences we have to send and store in a collection
 					int intTotalWaypoints = objRte.Waypoints.Count;
 					
 					// Determine if we have an odd number of waypoints.
@@ -1884,7 +1884,7 @@ namespace Dorsara.Gps
 		private string CharacterSetTrim(string Data, int Length)
 		{
 
-			int inti = 0;
+			int intCharCode = 0;
 			string strCleanedString = "";
 			
 			// Process if there is something to do.
@@ -1900,10 +1900,10 @@ namespace Dorsara.Gps
 					// Asc gives the character code. Only space (0x20) through backtick (0x60) is
 					// kept, which is why the text is upper-cased first; otherwise letters would be
 					// dropped.
-					inti = Microsoft.VisualBasic.Strings.Asc(Data.Substring(i - 1, 1));
+					intCharCode = Microsoft.VisualBasic.Strings.Asc(Data.Substring(i - 1, 1));
 
                     // Keep only characters in the supported range.
-                    if ((inti >= 0x20) && (inti <= 0x60))
+                    if ((intCharCode >= 0x20) && (intCharCode <= 0x60))
                     {
                         strCleanedString = strCleanedString + Data.Substring(i - 1, 1);
                     }
@@ -1960,7 +1960,7 @@ namespace Dorsara.Gps
 		private Nmea.Sentence ReceiveData()
 		{
 
-			Nmea.Sentence strReturnSentence = null;
+			Nmea.Sentence objReturnSentence = null;
 			// Remove waits up to BUFFER_READ_TIMEOUT seconds. Null means nothing arrived in time
 			// and is reported as the device not responding. An empty string returns null.
 			string strRemove = m_buffer.Remove(BUFFER_READ_TIMEOUT);			
@@ -1971,14 +1971,14 @@ namespace Dorsara.Gps
 				if (strRemove.Length > 0)
 				{
 					// This is the return.
-					strReturnSentence = new Nmea.Sentence(strRemove);
+					objReturnSentence = new Nmea.Sentence(strRemove);
 				}
 			}
 			else
 			{
 				throw new System.ApplicationException(ERR_MSG_3012);
 			}
-			return strReturnSentence;
+			return objReturnSentence;
 
 		} // ReceiveData
 
