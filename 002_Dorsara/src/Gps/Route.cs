@@ -128,7 +128,6 @@ namespace Dorsara.Gps
             XmlDocument objDoc = new XmlDocument();
             XmlElement objXmlRoot = null;
             XmlElement objXmlWaypoints = null;
-            string sXML = "";
             StringBuilder sbXML = new StringBuilder(""); 
 
             try
@@ -148,10 +147,9 @@ namespace Dorsara.Gps
                     sbXML.Append(objWaypoint.ToXml());
                 }
 
-                sXML = sbXML.ToString();
                 // The waypoint XML strings are joined and parsed as inner XML, so each one must be
                 // a well formed element.
-                objXmlWaypoints.InnerXml = sXML;
+                objXmlWaypoints.InnerXml = sbXML.ToString();
                 objXmlRoot.AppendChild(objXmlWaypoints);
 
             }
@@ -171,7 +169,7 @@ namespace Dorsara.Gps
         /// </param>
         public void XmlLoad(string xml)
         {
-            String sXML = "";
+            String xPath = "";
 
             XmlDocument objDoc = new XmlDocument();
 
@@ -182,26 +180,26 @@ namespace Dorsara.Gps
                 // loads nothing and does not throw.
                 if (objDoc.DocumentElement.Name == XML_ROOT)
                 {
-                    sXML = "//" + XML_ROOT + "/";
-                    Number = ReadXMLNodeAsShort(objDoc, sXML + XML_NUMBER);
-                    Identifier = ReadXMLNodeAsString(objDoc, sXML + XML_IDENTIFIER);
-                    Comment = ReadXMLNodeAsString(objDoc, sXML + XML_COMMENT);
+                    xPath = "//" + XML_ROOT + "/";
+                    Number = ReadXMLNodeAsShort(objDoc, xPath + XML_NUMBER);
+                    Identifier = ReadXMLNodeAsString(objDoc, xPath + XML_IDENTIFIER);
+                    Comment = ReadXMLNodeAsString(objDoc, xPath + XML_COMMENT);
 
                     try
                     {
                         // A missing waypoints element makes SelectSingleNode return null, and the
                         // NullReferenceException caught below means the route has no waypoints.
-                        foreach (XmlNode objNode in objDoc.SelectSingleNode(sXML + XML_WAYPOINTS).ChildNodes)
+                        foreach (XmlNode objNode in objDoc.SelectSingleNode(xPath + XML_WAYPOINTS).ChildNodes)
                         {
                             switch (objNode.Name)
                             {
                                 case XML_WAYPOINT:
                                     {
-                                        Waypoint route = new Waypoint();
-                                        route.XmlLoad(objNode.OuterXml);
+                                        Waypoint objWaypoint = new Waypoint();
+                                        objWaypoint.XmlLoad(objNode.OuterXml);
                                         // Loaded waypoints are appended to the existing list, so
                                         // loading twice into the same route doubles them.
-                                        Waypoints.Add(route);
+                                        Waypoints.Add(objWaypoint);
                                         break;
                                     }
                             }
