@@ -76,8 +76,8 @@ namespace Dorsara.Gps
 
                 // Each lap writes its own element inside the root, so the output holds one gpslap
                 // per lap.
-                foreach( Lap syncroLap in this.mcLaps) {
-                    sb.Append(syncroLap.ToXml());
+                foreach( Lap objLap in this.mcLaps) {
+                    sb.Append(objLap.ToXml());
                 }
 
                 sb.Append("</" );
@@ -193,23 +193,23 @@ namespace Dorsara.Gps
 
             // The values must stay in the same order as the columns added above. Each value must
             // convert to its column's type, or the row is rejected.
-            foreach( Lap syncroLap in this.mcLaps ) {
-                object[] rowValues = {syncroLap.StartTime,
-                    syncroLap.TotalTime,
-                    syncroLap.TotalDistance,
-                    syncroLap.BeginLatitude,
-                    syncroLap.EndLatitude,
-                    syncroLap.BeginLongitude,
-                    syncroLap.EndLongitude,
-                    syncroLap.Calories,
-                    syncroLap.TrackIndex,
-                    syncroLap.Index,
-                    syncroLap.AverageHeartRate,
-                    syncroLap.MaxHeartRate,
-                    syncroLap.Intensity,
-                    syncroLap.AverageCadence,
-                    syncroLap.TriggerMethod,
-                    syncroLap.MaxSpeed};
+            foreach( Lap objLap in this.mcLaps ) {
+                object[] rowValues = {objLap.StartTime,
+                    objLap.TotalTime,
+                    objLap.TotalDistance,
+                    objLap.BeginLatitude,
+                    objLap.EndLatitude,
+                    objLap.BeginLongitude,
+                    objLap.EndLongitude,
+                    objLap.Calories,
+                    objLap.TrackIndex,
+                    objLap.Index,
+                    objLap.AverageHeartRate,
+                    objLap.MaxHeartRate,
+                    objLap.Intensity,
+                    objLap.AverageCadence,
+                    objLap.TriggerMethod,
+                    objLap.MaxSpeed};
 
                 dataTable.Rows.Add(rowValues);
             }
