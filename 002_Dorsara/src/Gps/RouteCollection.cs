@@ -159,7 +159,7 @@ namespace Dorsara.Gps
         /// <summary>
         /// Loads an instance of the class with data from an XML string representation.
         /// </summary>
-        /// <param name="xml">XML representation of the isntance of the class.
+        /// <param name="xml">XML representation of the instance of the class.
 
         /// </param>
         public void XmlLoad(string xml)

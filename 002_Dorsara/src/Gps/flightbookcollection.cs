@@ -126,7 +126,7 @@ namespace Dorsara.Gps
     }
 
     /// <summary>
-    /// This method parses an XML string containing FlightBook XML data. There XML
+    /// This method parses an XML string containing FlightBook XML data. The XML
     /// parsing is performed by the FlightBook object.
     /// </summary>
     /// <param name="xml">XML string containing the flightbook data.</param>
