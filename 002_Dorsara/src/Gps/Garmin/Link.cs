@@ -67,7 +67,7 @@ namespace Dorsara.Gps.Garmin
 
 		#region GPS Byte Constants
 		/// <summary>
-		/// Data Link Endcode.
+		/// Data Link Escape.
 		/// </summary>
 		private const int DLE = 16;
 
@@ -89,7 +89,7 @@ namespace Dorsara.Gps.Garmin
 
 		#region Private Constants
 		/// <summary>
-		/// when a pid not support is set to 1 = support pid is not supported in the link protocal
+		/// Marks a table slot whose PID the link protocol does not support.
 		/// </summary>
 		private const int NOSUPPORT = -1;
 
@@ -111,7 +111,7 @@ namespace Dorsara.Gps.Garmin
 		private bool mbPortInitialised;
 
 		/// <summary>
-		/// eenummathed link protocol value as Enum which kind of protol used to writh link.cs code
+		/// Link protocol currently in use.
 		/// </summary>
 		private LinkProtocol miProtocol;
 		#endregion
@@ -153,7 +153,7 @@ namespace Dorsara.Gps.Garmin
 			//Set Default to Land Garmin Type 1
 			SetPidValues(LinkProtocol.L001);
 			m_CommPort = new SerialLink();
-			m_CommPort.Port = (short)1;
+			m_CommPort.Port = 1;
 		}
 		#endregion
 
@@ -233,11 +233,10 @@ namespace Dorsara.Gps.Garmin
 						if(!bDLEFound)
 						{
 							//Save received bytes to the tempPacket Variable
-							tempPacket = (byte[]) ReDimPreserve(tempPacket,Current + 1);
+							tempPacket = ReDimPreserve(tempPacket,Current + 1);
 							tempPacket[Current] = Packet[i];
 
-							//Find if the Packet data is DLE signifying an
-							//error Byte.
+							//A DLE inside the body starts an escaped DLE pair.
 							if((i>1) && (i< (end - 1)) && (Packet[i] == DLE))
 							{
 								bDLEFound=true;
@@ -265,7 +264,7 @@ namespace Dorsara.Gps.Garmin
 					{
 						// Array grows by one element per pass, so mbReceive length ends as data
 						// count + 1.
-						mbReceive = (byte[]) ReDimPreserve(mbReceive,i + 2);
+						mbReceive = ReDimPreserve(mbReceive,i + 2);
 						mbReceive[i + 1] = tempPacket[i + 3];
 					}
 					mbReceive[0] = tempPacket[1];
@@ -422,10 +421,7 @@ namespace Dorsara.Gps.Garmin
 
 			try
 			{
-				PData.Pid = ProcessId.Null;
-				PData.ByteData = null;
-				// Seconds since midnight; a wait that crosses midnight sees the clock fall back
-				// and keeps waiting past the timeout.
+				// Seconds since 0001-01-01 (see Timer).
 				sngTimer = Timer();
 				while (!bTimeOut)
 				{
@@ -453,7 +449,7 @@ namespace Dorsara.Gps.Garmin
 								{
 									// Reallocated to final size each pass; with only a PID and no
 									// data the loop never runs and ByteData stays null.
-									PData.ByteData = (byte[]) ReDimPreserve(PData.ByteData,bData.GetUpperBound(0));
+									PData.ByteData = ReDimPreserve(PData.ByteData,bData.GetUpperBound(0));
 									PData.ByteData[i - 1] = bData[i];
 								}//End of for each byte.
 
@@ -502,7 +498,7 @@ namespace Dorsara.Gps.Garmin
 				tempPid = (short) Pid;
 				PData.Pid = ProcessId.AckByte;
 				// Two bytes, low then high, so the ACK data is the PID followed by 0.
-				PData.ByteData = ShortToByte((short) tempPid);
+				PData.ByteData = ShortToByte(tempPid);
 				TransmitData(PData,false);
 			}//End of Try.
 			catch(Exception ex)
@@ -540,16 +536,16 @@ namespace Dorsara.Gps.Garmin
 						mPidData[9] = 19;
 						mPidData[10] = 27;
 						mPidData[11] = 29;
-						mPidData[12] = 30;	//Complete Current (Rich) Route.
+						mPidData[12] = 30;	//Route Waypoint Data.
 						mPidData[13] = 31;
 						mPidData[14] = 34;
 						mPidData[15] = 35;
-						mPidData[16] = 51;	//Proximity Waypoint.
-						mPidData[17] = 98;	//Waypoint Category.
-						mPidData[18] = 99;	//Category Waypoint(s).
-						mPidData[19] = 134; //Waypoint Background Colour.
-						mPidData[20] = 149; //Route Category.
-						mPidData[21] = 152; //Route Background Colour.
+						mPidData[16] = 51;	//PVT Data.
+						mPidData[17] = 98;	//Route Link Data.
+						mPidData[18] = 99;	//Track Header.
+						mPidData[19] = 134; //Flight Book Record.
+						mPidData[20] = 149; //Lap Data.
+						mPidData[21] = 152; //Waypoint Category.
 						mPidData[22] = 52;	//PVT Data on Protocol L001.
 						mPidData[23] = 114;	//Receive All Waypoints L001.
 						mPidData[24] = 48;	// Transmit Routes L001.
@@ -569,12 +565,12 @@ namespace Dorsara.Gps.Garmin
 						// Index 14 is not set for L002, so it keeps NOSUPPORT from the reset
 						// above.
 						mPidData[15] = 43;
-						mPidData[16] = NOSUPPORT;	//Proximity Waypoint.
-						mPidData[17] = NOSUPPORT;	//Waypoint Category.
-						mPidData[18] = NOSUPPORT;	//Category Waypoint(s).
-						mPidData[19] = NOSUPPORT;	//Waypoint Background Colour.
-						mPidData[20] = NOSUPPORT;	//Route Category.
-						mPidData[21] = NOSUPPORT;	//Route Background Colour.
+						mPidData[16] = NOSUPPORT;	//PVT Data.
+						mPidData[17] = NOSUPPORT;	//Route Link Data.
+						mPidData[18] = NOSUPPORT;	//Track Header.
+						mPidData[19] = NOSUPPORT;	//Flight Book Record.
+						mPidData[20] = NOSUPPORT;	//Lap Data.
+						mPidData[21] = NOSUPPORT;	//Waypoint Category.
 						mPidData[22] = NOSUPPORT;	//PVT Data on Protocol L001.
 						mPidData[23] = NOSUPPORT;	//Receive All Waypoints L001.
 						mPidData[24] = NOSUPPORT;	//Transmit Routes L001.
@@ -610,8 +606,8 @@ namespace Dorsara.Gps.Garmin
 			bool blnFunction = false;
 			byte[] bData = null;
 			byte[] bTempData = null;
-			byte[] bReceiveData = null;
-			bool ackFlag = false;
+			byte[] bPacket = null;
+			bool bTimeOut = false;
 			double sngTimer = 0;
 		
 			try
@@ -623,7 +619,7 @@ namespace Dorsara.Gps.Garmin
 				if((PData.ByteData != null) && (PData.ByteData.Length > 0))
 				{
 					// One extra slot at index 0 for the PID byte, so data shifts up by one.
-					bData = (byte[]) ReDimPreserve(bData,PData.ByteData.GetUpperBound(0) + 2);
+					bData = ReDimPreserve(bData,PData.ByteData.GetUpperBound(0) + 2);
 					// Runs from ByteData.Length down to 1, so every data byte is copied.
 					for(int i =PData.ByteData.GetUpperBound(0) + 1; i> 0;--i)
 					{
@@ -640,12 +636,12 @@ namespace Dorsara.Gps.Garmin
 
 				Dorsara.Diagnostics.TraceLog.WriteMessage ("Transmit Data   : " + ByteToHex(bData) + " (" + ByteToAsc(bData) + ")",TraceLevel.Verbose,true); 
 
-				bReceiveData = AssemblePacket(bData);
+				bPacket = AssemblePacket(bData);
 
-				Dorsara.Diagnostics.TraceLog.WriteMessage("Transmit Packet : " + ByteToHex(bReceiveData),TraceLevel.Verbose,true) ;
+				Dorsara.Diagnostics.TraceLog.WriteMessage("Transmit Packet : " + ByteToHex(bPacket),TraceLevel.Verbose,true) ;
 
 				//Send the data.
-				m_CommPort.SendPacket(bReceiveData);
+				m_CommPort.SendPacket(bPacket);
 
 				//Wait for ACK if required.
 				if(bACKRequired)
@@ -655,15 +651,15 @@ namespace Dorsara.Gps.Garmin
 
 					do
 					{
-						bReceiveData = m_CommPort.ReceivePacket();
+						bPacket = m_CommPort.ReceivePacket();
 						// No packet yet yields null here, which DisassemblePacket returns as null
 						// and IsACK reports as false, so polling continues.
-						bTempData = DisassemblePacket(bReceiveData);
+						bTempData = DisassemblePacket(bPacket);
 
 						//Check if we have received the expected ACK.
 						if(IsACK(bTempData,bData[0]))
 						{
-							Dorsara.Diagnostics.TraceLog.WriteMessage("Receive Packet  : " + ByteToHex(bReceiveData),TraceLevel.Verbose,true) ;
+							Dorsara.Diagnostics.TraceLog.WriteMessage("Receive Packet  : " + ByteToHex(bPacket),TraceLevel.Verbose,true) ;
 							Dorsara.Diagnostics.TraceLog.WriteMessage("Receive Data    : " + ByteToHex(bTempData),TraceLevel.Verbose,true); 
 							blnFunction=true;
 							break;
@@ -671,15 +667,15 @@ namespace Dorsara.Gps.Garmin
 						//Check if there is a timeout, defined 2 seconds.
 						else if(!IsNAK(bTempData,bData[0]) && (Timer() > sngTimer + ACK_TIMEOUT))
 						{
-							ackFlag = true;
+							bTimeOut = true;
 						}//End of if Timer() > sngTimer + ACK_TIMEOUT.
 
-						if(ackFlag)
+						if(bTimeOut)
 						{
 							throw new LinkTimeOutException(ERR_MSG_2005);
 						}//End of If bTimeOut.
 					}//End of Do Loop
-					while(ackFlag != true);
+					while(bTimeOut != true);
 				}
 			}//End of Try.
 			catch(Exception ex)
@@ -750,12 +746,12 @@ namespace Dorsara.Gps.Garmin
 				// for framing; the PID at index 0 is copied without escaping.
 				for(i=1;i<=mbBytes.GetUpperBound(0);++i)
 				{
-					bFinalPacket = (byte[]) ReDimPreserve(bFinalPacket,i + j + 1);
+					bFinalPacket = ReDimPreserve(bFinalPacket,i + j + 1);
 					bFinalPacket[i + j] = mbBytes[i];
 					if(mbBytes[i] == DLE)
 					{
 						j++;
-						bFinalPacket = (byte[]) ReDimPreserve(bFinalPacket,i + j + 1);
+						bFinalPacket = ReDimPreserve(bFinalPacket,i + j + 1);
 						bFinalPacket[i + j] = DLE;
 					}//End of If Data = DLE.
 				}//End of For Each Byte in MbBytes.
@@ -763,7 +759,7 @@ namespace Dorsara.Gps.Garmin
 				//Insert DLE and ETX at the end of the Packet.
 				packetsize = bFinalPacket.GetUpperBound(0);
 				// Grows by two to append the closing DLE, ETX pair.
-				bFinalPacket = (byte[]) ReDimPreserve(bFinalPacket,packetsize + 3);
+				bFinalPacket = ReDimPreserve(bFinalPacket,packetsize + 3);
 				bFinalPacket[packetsize + 1] = DLE;
 				bFinalPacket[packetsize + 2] = ETX;
 			}//End of try.
@@ -775,7 +771,7 @@ namespace Dorsara.Gps.Garmin
 		}//End of Function AssemblePacket.
 
 		/// <summary>
-		/// private variables of ReDimPreserve Functions
+		/// Returns a new array of the given length holding the old contents.
 		/// </summary>
 		/// <param name="bytArray"></param>
 		/// <param name="intNewDimension"></param>
@@ -943,7 +939,7 @@ namespace Dorsara.Gps.Garmin
 		private static Double Timer()
 		{
 			// Ticks divided by ticks per second.
-			return ( DateTime.Now.Ticks/10000000.0);
+			return ( DateTime.Now.Ticks/(double)TimeSpan.TicksPerSecond);
 		}//End of Function Timer.
 		#endregion
 
