@@ -38,12 +38,12 @@ namespace Dorsara.Gps.Garmin
 
 		#region GPS Byte Constants
 		/// <summary>
-		/// data link endcode
+		/// data link escape
 		/// </summary>
 		private const int DLE = 16;
 
 		/// <summary>
-		/// end of test
+		/// end of text
 		/// </summary>
 		private const int ETX = 3;
 		#endregion
@@ -70,12 +70,12 @@ namespace Dorsara.Gps.Garmin
 		SerialPort m_commPort = new SerialPort();
 
 		/// <summary>
-		/// serial port base rete
+		/// serial port baud rate
 		/// </summary>
 		private int m_baudRate = 9600;
 
 		/// <summary>
-		/// buffer String data
+		/// ring buffer of received bytes
 		/// </summary>
 		private byte[] Buffer = new byte[BUFFER_SIZE];
 		#endregion
@@ -150,7 +150,7 @@ namespace Dorsara.Gps.Garmin
 			}
 			set
 			{
-				m_port = (int)value;
+				m_port = value;
 			}
 		}
 		#endregion
@@ -176,8 +176,7 @@ namespace Dorsara.Gps.Garmin
 
 		#region Buffer
 		/// <summary>
-		/// function add byte enrey data to buffer and return buffer in pointer
-		/// retuening new byte data in pointer 
+		/// function add byte entry data to buffer and return the number of unread bytes
 		/// </summary>
 		/// <param name="NewData"></param>
 		/// <returns></returns>
@@ -230,7 +229,7 @@ namespace Dorsara.Gps.Garmin
 		
 		#region Private Members
 		/// <summary>
-		/// declare the declared private member object
+		/// True once Dispose has closed the port.
 		/// </summary>
 		private bool disposed;
 
@@ -285,7 +284,7 @@ namespace Dorsara.Gps.Garmin
 		}//End of Function StringToByte.
 
 		/// <summary>
-		/// funcrion add byte data to buffer and return buffer in pointer
+		/// function add byte data to buffer and return the number of unread bytes
 		/// </summary>
 		/// <param name="NewData"></param>
 		/// <returns></returns>
