@@ -27,7 +27,7 @@ namespace Dorsara.Gps.Garmin
       if (capacity < 0)
         throw new ArgumentOutOfRangeException("capacity", "Non-negative number required.");
       if (growFactor < 1.0 || growFactor > 10.0)
-        throw new ArgumentOutOfRangeException("growFactor", string.Format((IFormatProvider) CultureInfo.CurrentCulture, "Queue grow factor must be between {0} and {1}.", 1, 10));
+        throw new ArgumentOutOfRangeException("growFactor", string.Format(CultureInfo.CurrentCulture, "Queue grow factor must be between {0} and {1}.", 1, 10));
       this._array = new byte[capacity];
       this._growFactor = (int) (growFactor * 100f);
     }
@@ -39,20 +39,20 @@ namespace Dorsara.Gps.Garmin
 
     private void SetCapacity(int capacity)
     {
-      byte[] numArray = new byte[capacity];
+      byte[] newArray = new byte[capacity];
       if (this._size > 0)
       {
         if (this._head < this._tail)
         {
-          Array.Copy((Array) this._array, this._head, (Array) numArray, 0, this._size);
+          Array.Copy(this._array, this._head, newArray, 0, this._size);
         }
         else
         {
-          Array.Copy((Array) this._array, this._head, (Array) numArray, 0, this._array.Length - this._head);
-          Array.Copy((Array) this._array, 0, (Array) numArray, this._array.Length - this._head, this._tail);
+          Array.Copy(this._array, this._head, newArray, 0, this._array.Length - this._head);
+          Array.Copy(this._array, 0, newArray, this._array.Length - this._head, this._tail);
         }
       }
-      this._array = numArray;
+      this._array = newArray;
       this._head = 0;
       this._tail = this._size;
     }
@@ -60,11 +60,11 @@ namespace Dorsara.Gps.Garmin
     public virtual void Clear()
     {
       if (this._head < this._tail)
-        Array.Clear((Array) this._array, this._head, this._size);
+        Array.Clear(this._array, this._head, this._size);
       else
       {
-        Array.Clear((Array) this._array, this._head, this._array.Length - this._head);
-        Array.Clear((Array) this._array, 0, this._tail);
+        Array.Clear(this._array, this._head, this._array.Length - this._head);
+        Array.Clear(this._array, 0, this._tail);
       }
       this._head = 0;
       this._tail = 0;
@@ -75,9 +75,9 @@ namespace Dorsara.Gps.Garmin
     {
       if (this._size == this._array.Length)
       {
-        int capacity = (int) ((long) this._array.Length * (long) this._growFactor / 100L);
-        if (capacity < this._array.Length + 4)
-          capacity = this._array.Length + 4;
+        int capacity = (int) ((long) this._array.Length * this._growFactor / 100L);
+        if (capacity < this._array.Length + _minimumGrow)
+          capacity = this._array.Length + _minimumGrow;
         this.SetCapacity(capacity);
       }
       this._array[this._tail] = value;
@@ -90,7 +90,7 @@ namespace Dorsara.Gps.Garmin
       if (this._size == 0)
         throw new InvalidOperationException("Queue empty.");
       byte result = this._array[this._head];
-      this._array[this._head] = (byte) 0;
+      this._array[this._head] = 0;
       this._head = (this._head + 1) % this._array.Length;
       --this._size;
       return result;
