@@ -44,7 +44,7 @@ namespace Dorsara.Gps.Garmin
 
 
         /// <summary>
-        /// Initializes a new instance of the ApplicationPacket class when there is no data in the packet
+        /// Initializes a new instance of the ApplicationPacket class with a 16-bit data value
         /// </summary>
         /// <param name="packetId">The packet identifier.</param>
         /// <param name="packetData">The packet data</param>

@@ -4,7 +4,7 @@ namespace Dorsara.Gps.Garmin
 {
 	/// <summary>
 	/// Identifies the packet ids for the application layer based upon
-	/// the is an internal class with only local scope
+	/// the link protocol.
 	/// </summary>
     internal class LinkPacketIds
 	{

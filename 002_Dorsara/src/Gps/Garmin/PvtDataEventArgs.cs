@@ -19,7 +19,7 @@ namespace Dorsara.Gps.Garmin
 
 		#region Constructor
 		/// <summary>
-		/// Constructor function, with the value that holds the PID Data String.
+		/// Constructor function, with the value that holds the PVT Data String.
 		/// </summary>
 		/// <param name="pvtData">String containing the PVT Data Input</param>
 		public PvtDataEventArgs(string pvtData)

@@ -30,15 +30,15 @@ namespace Dorsara.Gps.Garmin
 
 
         /// <summary>
-        /// Calls the elapsed of the timer
+        /// Gets the seconds elapsed since Start
         /// </summary>
         public double ElapsedSeconds
         {
             get
             {
-                long currentTicks = System.DateTime.Now.Ticks - this.startTicks;
+                long elapsedTicks = System.DateTime.Now.Ticks - this.startTicks;
 
-                return currentTicks / (double)TimeSpan.TicksPerSecond;
+                return elapsedTicks / (double)TimeSpan.TicksPerSecond;
             }
         }
     }

@@ -9,7 +9,7 @@ using Dorsara.Gps.Garmin;
 namespace Dorsara.Gps.Garmin
 {
 	/// <summary>
-	/// UsbPacketLink is the class responsible for performing all USB packet level link layer
+	/// UsbLink is the class responsible for performing all USB packet level link layer
 	/// inteactions with a Garmin USB gps receiver.
 	/// </summary>
     internal class UsbLink : LinkBase

@@ -117,7 +117,7 @@ namespace Dorsara.Gps.Garmin.Usb
         /// </summary>
         private static byte CheckId(byte id)
         {
-            if (id == 0)
+            if (id == Unsupported)
             {
                 throw new System.ApplicationException("A packet id not supported by this device was attempted to be used.");
             }
