@@ -298,7 +298,7 @@ namespace Dorsara.Gps {
                             LatitudeLongitudeCoordinates latLong = new LatitudeLongitudeCoordinates(waypoint.Latitude, waypoint.Longitude);
                             EastingNorthingCoordinates eastNorth = Dorsara.Gis.Convert.ToEastingNorthing(new Wgs84Ellipsoid(), new UtmProjection(waypoint.Latitude, waypoint.Longitude), latLong);
 
-                            // Add the waypoint to the linestring
+                            // Store the projected easting/northing on the waypoint
                             waypoint.X = eastNorth.Easting;
                             // The route's own waypoints are changed in place, so the caller's
                             // collection keeps the easting/northing and the Transformed flag after
@@ -364,7 +364,7 @@ namespace Dorsara.Gps {
                             point.ValueY = waypoint.Y;
                         }
                         else {
-                            // Other the the long, lat values.
+                            // Otherwise use the long, lat values.
                             point.ValueX = waypoint.Longitude;
                             // Unprojected points follow the shapefile X/Y convention: X =
                             // longitude, Y = latitude.
@@ -441,7 +441,7 @@ namespace Dorsara.Gps {
                             point.ValueY = trackpoint.Y;
                         }
                         else {
-                            // Other the the long, lat values.
+                            // Otherwise use the long, lat values.
                             point.ValueX = trackpoint.Longitude;
                             point.ValueY = trackpoint.Latitude;
                         }
@@ -507,11 +507,11 @@ namespace Dorsara.Gps {
                                 Dorsara.Gis.Convert.ToEastingNorthing(new Wgs84Ellipsoid(),
                                     new UtmProjection(trackpoint.Latitude, trackpoint.Longitude), latLong);
 
-                            // Add the waypoint to the linestring
+                            // Store the projected easting/northing on the trackpoint
                             trackpoint.X = eastNorth.Easting;
                             trackpoint.Y = eastNorth.Northing;
 
-                            // Mark the waypoint as transformed
+                            // Mark the trackpoint as transformed
                             trackpoint.Transformed = true;
                         }
                     }
@@ -564,7 +564,7 @@ namespace Dorsara.Gps {
                         // Waypoint X/Y and Transformed are overwritten on the caller's objects.
                         EastingNorthingCoordinates eastNorth = Dorsara.Gis.Convert.ToEastingNorthing(new Wgs84Ellipsoid(), new UtmProjection(waypoint.Latitude, waypoint.Longitude), latLong);
 
-                        // Add the waypoint to the linestring
+                        // Store the projected easting/northing on the waypoint
                         waypoint.X = eastNorth.Easting;
                         waypoint.Y = eastNorth.Northing;
 
@@ -601,10 +601,10 @@ namespace Dorsara.Gps {
                 // Each waypoint becomes a point record. Its attributes are appended in a fixed
                 // sequence, and every record must carry the same set.
                 foreach (Waypoint waypoint in waypoints) {
-                    // Create the attributes for the line string
+                    // Create the attributes for the point
                     Attributes waypointAttributes = new Attributes();
 
-                    // Add the attributes to the linestring.
+                    // Add the attributes to the point record.
                     waypointAttributes.Append(new Attribute("NMBR", CharacterSetTrimForShape(waypoint.Identifier)));
 
                     // Add the x, y attributes.
@@ -648,7 +648,7 @@ namespace Dorsara.Gps {
                         point.ValueY = waypoint.Y;
                     }
                     else {
-                        // Other the the long, lat values.
+                        // Otherwise use the long, lat values.
                         point.ValueX = waypoint.Longitude;
                         point.ValueY = waypoint.Latitude;
                     }
@@ -775,7 +775,7 @@ namespace Dorsara.Gps {
         /// </summary>
         private string CharacterSetTrimForShape(string sData) {
             int ascii = 0;
-            string trimShapeFile = "";
+            string strTrimmed = "";
 
             try {
                 if (sData == null) {
@@ -787,7 +787,7 @@ namespace Dorsara.Gps {
                         ascii = Strings.Asc(sData.Substring(i - 1, 1));
                         // 65-90 are 'A'-'Z', 48-57 are '0'-'9', 32 is space, 45 is hyphen.
                         if ((ascii >= 65 && ascii <= 90) || ((ascii >= 48 && ascii <= 57) || (ascii == 32 || ascii == 45))) {
-                            trimShapeFile = trimShapeFile + Strings.Chr(ascii);
+                            strTrimmed = strTrimmed + Strings.Chr(ascii);
                         }
                     }
                 }
@@ -796,7 +796,7 @@ namespace Dorsara.Gps {
                 throw ex;
             }
 
-            return trimShapeFile;
+            return strTrimmed;
         }
 
         /// <summary>
@@ -973,27 +973,27 @@ namespace Dorsara.Gps {
 
         internal byte[] ByteConcat(byte[] array1, byte[] array2) {
             byte[] byteArray = null;
-            int Length = 0;
-            int NewArrayLength = 0;
+            int intDim1 = 0;
+            int intDim2 = 0;
 
             try {
                 // Get the length of array1
                 if (array1 != null) {
-                    Length = array1.Length;
+                    intDim1 = array1.Length;
                 }
 
-                // Add array2 length to NewArrayLength
+                // Get the length of array2
                 if (array2 != null) {
-                    NewArrayLength = array2.Length;
+                    intDim2 = array2.Length;
                 }
 
-                // Length of new string
-                byteArray = new byte[Length + NewArrayLength];
-                if (Length > 0) {
-                    Array.Copy(array1, 0, byteArray, 0, Length);
+                // Length of new array
+                byteArray = new byte[intDim1 + intDim2];
+                if (intDim1 > 0) {
+                    Array.Copy(array1, 0, byteArray, 0, intDim1);
                 }
-                if (NewArrayLength > 0) {
-                    Array.Copy(array2, 0, byteArray, Length, NewArrayLength);
+                if (intDim2 > 0) {
+                    Array.Copy(array2, 0, byteArray, intDim1, intDim2);
                 }
             }
 
@@ -1174,7 +1174,7 @@ namespace Dorsara.Gps {
         // Convert Int to Byte
         internal byte[] IntToByte(int Data, bool SingleByte) {
 
-            byte[] arr = new byte[4];
+            byte[] arr;
 
             try {
 
@@ -1225,7 +1225,6 @@ namespace Dorsara.Gps {
 
             try {
 
-                Trim00 = new byte[Length];
                 // Throws if Position + Length runs past the end of Data.
                 Trim00 = CopyByteArray(Data, Position, Length);
 
@@ -1465,8 +1464,6 @@ namespace Dorsara.Gps {
         // Convert Single to Byte
         internal byte[] SingleToByte(float Data) {
 
-            byte[] arr = new byte[4];
-
             try {
 
                 return System.BitConverter.GetBytes(Data);
@@ -1482,8 +1479,6 @@ namespace Dorsara.Gps {
 
         // Convert Double to Byte
         internal byte[] DoubleToByte(double Data) {
-
-            byte[] arr = new byte[8];
 
             try {
 
