@@ -18,8 +18,8 @@ namespace Dorsara.Gps {
         ///   The error message that explains the reason for the exception.
         /// </param>
         /// <param name="e">
-        ///   The exception that is the cause of the current exception. If the  <see
-        ///    cref="innerException" />   parameter is not a null reference, the
+        ///   The exception that is the cause of the current exception. If the  <paramref
+        ///    name="e" />   parameter is not a null reference, the
         ///   current exception is raised in a catch block that handles the inner
         ///   exception.
         /// </param>

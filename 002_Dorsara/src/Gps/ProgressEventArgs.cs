@@ -18,9 +18,9 @@ namespace Dorsara.Gps
         }
 
         /// <summary>
-        /// Gets the perentage progress indicator.
+        /// Gets the percentage progress indicator.
         /// </summary>
-        /// <value>The perentage progress indicator.
+        /// <value>The percentage progress indicator.
 
         /// </value>
         public int Progress
