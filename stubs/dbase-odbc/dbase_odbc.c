@@ -1,6 +1,6 @@
 /*
  * Stand-in for the "Microsoft dBase Driver (*.dbf)" ODBC driver, which the library's
- * ShapeFile.CreateDataFile (002_Dorsara/src/Gis/Shape/ShapeFile.cs) uses to write a shapefile's
+ * ShapeFile.CreateDataFile (Dorsara/src/Gis/Shape/ShapeFile.cs) uses to write a shapefile's
  * .dbf attribute table. It is a small unixODBC driver (ANSI entry points; unixODBC maps the
  * caller's wide calls onto them) that runs the two statements that code sends, by writing a real
  * dBase III file in the folder given as DBQ= in the connection string:
